@@ -1,0 +1,51 @@
+using System;
+using MelviRix.Math;
+using Jace;
+
+namespace MelviRix.Math
+{
+    /// <summary>
+    /// Fundamental positive-sequence active current from three phase vectors.
+    /// </summary>
+    public class IP_FULL_POS : Function
+    {
+        public IP_FULL_POS()
+            : base()
+        {
+            OrderNo = 9;
+            Name = "IP_FULL_POS";
+            InterfaceDesc = "IP_FULL_POS(U1,U2,U3,I1,I2,I3,REF,ACR)";
+            Description = "计算单周期的基波正序有功电流";
+            Category = "POWER Full";
+
+            PowerCalculator.Make3PhaseVariable(this.Variables);
+        }
+
+        public override void RegisteFunction()
+        {
+            Context.Calculator.AddFunction(Name, (double U1, double U2, double U3,
+                double I1, double I2, double I3,
+                double REF, double ACR) =>
+            {
+                PowerCalcResult rst;
+                PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out rst);
+
+                // The sin and cos differences are swapped compared with the negative sequence,
+                // giving (Ua + aUb + a²Uc)/3 on the phasor parts.
+                double Uacat = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ucsin - rst.Ubsin)) / 6;
+                double Uasin = (2 * rst.Uasin - rst.Ubsin - rst.Ucsin - PowerCalculator.SQRT3 * (rst.Ubcos - rst.Uccos)) / 6;
+                double Iacat = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Icsin - rst.Ibsin)) / 6;
+                double Iasin = (2 * rst.Iasin - rst.Ibsin - rst.Icsin - PowerCalculator.SQRT3 * (rst.Ibcos - rst.Iccos)) / 6;
+                
+                double P = (Uacat * Iacat + Uasin * Iasin) * 3 / 2;
+                double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
+
+                // A zero positive-sequence voltage, such as all inputs at zero, makes this divide
+                // return NaN or infinity.
+                double rr = P / (U * System.Math.Sqrt(3));
+
+                return rr;
+            });
+        }
+    }
+}

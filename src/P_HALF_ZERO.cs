@@ -1,0 +1,53 @@
+using System;
+using LibCommonTool;
+using LibSys;
+
+namespace MelviRix.Math
+{
+    /// <summary>
+    /// 半周期功率计算 零序
+    /// 按极性计算 零序
+    /// </summary>
+    public class P_HALF_ZERO : Function
+    {
+        /// <summary>
+        /// Zero-sequence active power from the mean of the three phase phasors.
+        /// </summary>
+        public P_HALF_ZERO()
+        {
+            //orderNo  由于是低穿使用的功能，没有测试，因此放到最后
+            OrderNo = 5;
+            //函数名称
+            Name = "P_HALF_ZERO";
+            InterfaceDesc = "P_HALF_ZERO(U1,U2,U3,I1,I2,I3,REF,ACR)";
+            Description = "计算半周期的基波零序有功功率";
+            Category = "POWER Half";
+            PowerCalculator.Make3PhaseVariable(Variables);
+        }
+
+        public override void RegisteFunction()
+        {
+            Context.Calculator.AddFunction("P_HALF_ZERO", 
+                (Func<double, double, double, double, double, double, double, double, double>)
+                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                {
+                                                                    PowerCalcResult result;
+                                                                    //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
+                                                                    PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, false, out result);
+
+                                                                    //零序
+                                                                    double Ua = (result.Uacos + result.Ubcos + result.Uccos) / 3;
+                                                                    double Ub = (result.Uasin + result.Ubsin + result.Ucsin) / 3;
+                                                                    double Ia = (result.Iacos + result.Ibcos + result.Iccos) / 3;
+                                                                    double Ib = (result.Iasin + result.Ibsin + result.Icsin) / 3;
+
+                                                                    // The 3/2 scaling matches P_HALF_POS and P_HALF_NEG.
+                                                                    // PF_HALF_ZERO repeats this formula and must stay in
+                                                                    // step with it.
+                                                                    double PP = (Ua * Ia + Ub * Ib) * 3d / 2;
+                                                                    return PP;
+
+                                                                }));
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using LibCommonTool;
+using LibSys;
+
+namespace MelviRix.Math
+{
+    /// <summary>
+    /// 半周期功率计算 负序
+    /// 按极性计算 负序
+    /// </summary>
+    public class Q_HALF_NEG : Function
+    {
+        /// <summary>
+        /// Negative-sequence reactive power. The component lines must stay identical to P_HALF_NEG.
+        /// </summary>
+        public Q_HALF_NEG()
+        {
+            //orderNo  由于是低穿使用的功能，没有测试，因此放到最后
+            OrderNo = 7;
+            //函数名称
+            Name = "Q_HALF_NEG";
+            InterfaceDesc = "Q_HALF_NEG(U1,U2,U3,I1,I2,I3,REF,ACR)";
+            Description = "计算半周期的基波负序无功功率";
+            Category = "POWER Half";
+            PowerCalculator.Make3PhaseVariable(Variables);
+        }
+
+        public override void RegisteFunction()
+        {
+            Context.Calculator.AddFunction("Q_HALF_NEG", 
+                (Func<double, double, double, double, double, double, double, double, double>)
+                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                 {
+                                                                     PowerCalcResult result;
+                                                                     //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
+                                                                     PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, false, out result);
+
+                                                                     // These use the negative-sequence transform, with √3
+                                                                     // applied to (b-c) for the cosine part and (c-b) for
+                                                                     // the sine part.
+                                                                     double UAa = (2 * result.Uacos - result.Ubcos - result.Uccos - PowerCalculator.SQRT3 * (result.Ubsin - result.Ucsin)) / 6.0;
+                                                                     double UAb = (2 * result.Uasin - result.Ubsin - result.Ucsin - PowerCalculator.SQRT3 * (result.Uccos - result.Ubcos)) / 6.0;
+                                                                     double IAa = (2 * result.Iacos - result.Ibcos - result.Iccos - PowerCalculator.SQRT3 * (result.Ibsin - result.Icsin)) / 6.0;
+                                                                     double IAb = (2 * result.Iasin - result.Ibsin - result.Icsin - PowerCalculator.SQRT3 * (result.Iccos - result.Ibcos)) / 6.0;
+                                                                     // This is the cross product UAa·IAb − UAb·IAa, with
+                                                                     // the same sign convention as Q_HALF. Example:
+                                                                     // UA=(311,0), IA=(0,10) gives 311·10·1.5 = 4665.
+                                                                     return ((UAa * IAb - UAb * IAa) * 3 / 2);
+                                                                 }));
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using LibCommonTool;
+using LibSys;
+
+namespace MelviRix.Math
+{
+    /// <summary>
+    /// 半周期功率计算 零序
+    /// 按极性计算 零序
+    /// </summary>
+    public class Q_HALF_ZERO : Function
+    {
+        /// <summary>
+        /// Zero-sequence reactive power from the three-phase means.
+        /// </summary>
+        public Q_HALF_ZERO()
+        {
+            //orderNo  由于是低穿使用的功能，没有测试，因此放到最后
+            OrderNo = 8;
+            //函数名称
+            Name = "Q_HALF_ZERO";
+            InterfaceDesc = "Q_HALF_ZERO(U1,U2,U3,I1,I2,I3,REF,ACR)";
+            Description = "计算半周期的基波零序无功功率";
+            Category = "POWER Half";
+            PowerCalculator.Make3PhaseVariable(Variables);
+        }
+
+        public override void RegisteFunction()
+        {
+            Context.Calculator.AddFunction("Q_HALF_ZERO", 
+                (Func<double, double, double, double, double, double, double, double, double>)
+                                                                 ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                  {
+                                                                      PowerCalcResult result;
+                                                                      //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
+                                                                      PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR,false, out result);
+                                                                      //零序
+                                                                      double Ua = (result.Uacos + result.Ubcos + result.Uccos)/3;
+                                                                      double Ub = (result.Uasin + result.Ubsin + result.Ucsin)/3;
+                                                                      double Ia = (result.Iacos + result.Ibcos + result.Iccos)/3;
+                                                                      double Ib = (result.Iasin + result.Ibsin + result.Icsin)/3;
+
+                                                                      // A balanced three-phase set gives 0. The sign
+                                                                      // convention matches Q_HALF.
+                                                                      double QQ = (Ua*Ib - Ub*Ia)*3d/2;
+                                                                      return QQ;
+                                                                  }));
+        }
+    }
+}
