@@ -424,7 +424,7 @@ namespace MelviRix.Math
 
             // TLOG
             if(TLOGCalcEnable)
-            for (int index = 0; index < measDataProvider.TagNum ; index++)
+            for (int index = 0; index < mathChList.Count ; index++)
             {
                 if (mathChList[index])
                     mathCalc.CalculateTLOG(index, dataAccess.GetNewestTagData(index), dataTime);

@@ -1,7 +1,4 @@
 using Jace;
-using LibDataCore;
-using LibLog;
-using MelviRix.Math.MathCalc;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -51,8 +48,8 @@ namespace MelviRix.Math
         {
             base.Setup(tagList, dataAccess, tlogCalc, alarmCalc, mathTagIndexOffset);
 
-            // The context was built in the constructor with the old interval; only DataAccess is
-            // pushed to the functions below, not this new interval.
+            // The context was built in the constructor before the interval was known, so the new
+            // interval is pushed to the functions below and they are initialized again with it.
             DataInterval = dataAccess.GetInterval();
 
             foreach (IFunction func in FunctionList)
@@ -60,6 +57,8 @@ namespace MelviRix.Math
                 // All functions share one context object, so this assignment is seen by every
                 // function at once.
                 func.Context.DataAccess = dataAccess;
+                func.Context.DataInterval = DataInterval;
+                func.Initialize();
             }
         }
 

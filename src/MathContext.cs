@@ -1,5 +1,4 @@
 using Jace;
-using Jace.Operations;
 using MelviRix.Math;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using LibSys;
 
 namespace MelviRix.Math
 {

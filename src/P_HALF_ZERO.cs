@@ -1,6 +1,4 @@
 using System;
-using LibCommonTool;
-using LibSys;
 
 namespace MelviRix.Math
 {

@@ -151,7 +151,7 @@ namespace MelviRix.Math
                     this.PrepareExpression(access, ref tag.expression, out hasPowerFunc, out refChIndex, out powerChIndex);
                     if (hasPowerFunc)
                     {
-                        if (!refChannelList.Contains(refChIndex))
+                        if (refChIndex >= 0 && !refChannelList.Contains(refChIndex))
                         {
                             refChannelList.Add(refChIndex);
                         }

@@ -136,6 +136,7 @@ namespace MelviRix.Math
                 float max;
                 FindMinMaxValue(valueList, out min, out minIndex, out max, out maxIndex);
                 int validIndex = FindValidValueIndex(valueList);
+                int lastValidIndex = valueList.FindLastIndex(v => !float.IsNaN(v));
 
                 // Indexes are relative to the channel list; adding firstNo turns them into
                 // absolute sample numbers.
@@ -152,16 +153,16 @@ namespace MelviRix.Math
                 //T3,T4的值低于中值
                 long maxT1No = -1;
                 long maxT3No = -1;
-                if (valueList.Count > 2)
+                if (valueList.Count > 2 && validIndex >= 0)
                 {
                     // Starting and ending above the middle marks a dip: the first crossing is the
                     // falling edge, and the crossing after the minimum is the recovery.
-                    if ((valueList[validIndex] > middle) && (valueList[valueList.Count - 1] > middle))
+                    if ((valueList[validIndex] > middle) && (valueList[lastValidIndex] > middle))
                     {
                         maxT1No = firstNo + FindNearestPoint(valueList, middle, validIndex);
                         maxT3No = firstNo + FindNearestPoint(valueList, middle, (int)(minNo - firstNo));
                     }
-                    else if ((valueList[validIndex] < middle) && (valueList[valueList.Count - 1] < middle))
+                    else if ((valueList[validIndex] < middle) && (valueList[lastValidIndex] < middle))
                     {
                         maxT3No = firstNo + FindNearestPoint(valueList, middle, validIndex);
                         maxT1No = firstNo + FindNearestPoint(valueList, middle, (int)(maxNo - firstNo));
@@ -171,7 +172,7 @@ namespace MelviRix.Math
                     {
                         maxT1No = firstNo + FindNearestPoint(valueList, middle, validIndex);
                     }
-                    else if (valueList[valueList.Count - 1] > middle)
+                    else if (valueList[lastValidIndex] > middle)
                     {
                         maxT3No = firstNo + FindNearestPoint(valueList, middle, validIndex);
                     }

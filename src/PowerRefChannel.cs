@@ -66,7 +66,7 @@ namespace MelviRix.Math
 
             double[] dataArray = dataList.ToArray();
             double[] calcDataArray1 = new double[dataArray.Length];
-            calc.Filter_Exec(sampleRate, BandType.LowPass, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray1);
+            calc.Filter_Exec(sampleRate, BandType.低通, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray1);
 
             calcDataList.AddRange(calcDataArray1);
             // filteredList is the carried-over tail plus the new filtered block, so crossings that
@@ -155,7 +155,7 @@ namespace MelviRix.Math
         {
             double[] dataArray = dataList.ToArray();
             double[] calcDataArray1 = new double[dataArray.Length];
-            calc.Filter_Exec(sampleRate, BandType.LowPass, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray1);
+            calc.Filter_Exec(sampleRate, BandType.低通, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray1);
         }
 
         /// <summary>
