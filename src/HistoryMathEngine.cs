@@ -59,7 +59,7 @@ namespace MelviRix.Math
             // last range, so the next run rebuilds its cache.
             if (dataFilePath != filePath && filePath.Length > 0)
             {
-                this.cacheFileDataProvider = MakeCacheDataProvider(cacheData, config);
+                this.cacheFileDataProvider = MakeCacheDataProvider(cacheData, config, provider.GetChannel(0).DataStatusExist);
                 mathStartNo = -1;
                 mathEndNo = -1;
             }
@@ -613,7 +613,7 @@ namespace MelviRix.Math
         /// <summary>
         /// Returns null unless the cache holds exactly one list per configured tag.
         /// </summary>
-        private FileDataProvider MakeCacheDataProvider(CacheData cache, MathConfig config)
+        private FileDataProvider MakeCacheDataProvider(CacheData cache, MathConfig config, bool statusExist)
         {
             FileDataProvider provider = null;
             if(cache != null && cache.dataListList != null)
@@ -633,7 +633,7 @@ namespace MelviRix.Math
                         tagInfo.channelInfo.no = tagInfo.devChNo;
                         tagInfoList.Add(tagInfo);
                     }
-                    provider = new FileDataProvider(tagInfoList, cache.startNo, cache.startTime, cache.interval, dataNum, false, false, false, new DisplaySetting(50, 50));
+                    provider = new FileDataProvider(tagInfoList, cache.startNo, cache.startTime, cache.interval, dataNum, statusExist, false, false, new DisplaySetting(50, 50));
                     for (int index = 0; index < provider.TagNum; index++)
                     {
                         IChannel ch = provider.GetChannel(index);
