@@ -38,7 +38,7 @@ namespace MelviRix.Math
         public MathStatus Status { get; set; }
 
         /// <summary>
-        /// Raised when the calculation needs the engine to reset its run.
+        /// Raised when the calculation needs the engine to reset its run: after every Setup.
         /// </summary>
         public event EventHandler ResetMathEvent;
 
@@ -63,6 +63,7 @@ namespace MelviRix.Math
             this.mathTagIndexOffset = mathTagIndexOffset;
             RegisteConsts();
             RegisteFunctions();
+            ResetMathEvent?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using MelviRix.Data.Provider;
 using MelviRix.LibPQAnalyzerProxy;
 using Xunit;
 
@@ -152,8 +153,32 @@ namespace MelviRix.Math.Tests
         }
 
         [Fact]
-        public void CalcKeysMatchUnusedPhasesOnly()
+        public void ResultsAreKeptWithinOneScanAndKeysMatchUnusedPhasesOnly()
         {
+            // the calculator fed scan by scan as the engine feeds it
+            var measured = Recording.ThreePhase(400);
+            var newest = new MemDataProvider(measured.Tags, 0, measured.OriginTime, Recording.Interval, 20, false, false);
+            PowerCalculator.Instance.Setup(new DataProviderAccess(newest), measured, new List<int>() { 0 }, new List<int>() { 0, 1, 2, 3, 4, 5 });
+            PowerCalculator.Instance.PrepareCalculate(new List<TagConfig>(), 0, 399, null, null);
+            for (long no = 0; no <= 200; no++)
+            {
+                newest.AppendData(no, measured.GetScanData(no));
+                PowerCalculator.Instance.PrevCalculate(no);
+            }
+            PowerCalcResult vector, sameVector;
+            PowerCalculator.Instance.Calc3PhaseVector(0, 2, 4, 1, 3, 5, 0, 1, true, out vector);
+            PowerCalculator.Instance.Calc3PhaseVector(0, 2, 4, 1, 3, 5, 0, 1, true, out sameVector);
+            Assert.Same(vector, sameVector);
+            Assert.Equal(220 * Recording.Sqrt2, System.Math.Sqrt(vector.Ubcos * vector.Ubcos + vector.Ubsin * vector.Ubsin), 2);
+            RmsCalcResult rms, sameRms;
+            PowerCalculator.Instance.CalcPhaseRms(0, 1, 0, 1, false, out rms);
+            PowerCalculator.Instance.CalcPhaseRms(0, 1, 0, 1, false, out sameRms);
+            Assert.Same(rms, sameRms);
+            newest.AppendData(201, measured.GetScanData(201));
+            PowerCalculator.Instance.PrevCalculate(201);
+            PowerCalculator.Instance.Calc3PhaseVector(0, 2, 4, 1, 3, 5, 0, 1, true, out sameVector);
+            Assert.NotSame(vector, sameVector);
+
             var stored = new PowerCalcKey(0, 2, 4, 1, 3, 5, 0, 1, true);
             Assert.True(stored.Equals(new PowerCalcKey(0, -1, -1, 1, -1, -1, 0, 1, true)));
             Assert.False(new PowerCalcKey(0, -1, -1, 1, -1, -1, 0, 1, true).Equals(stored));
@@ -161,10 +186,10 @@ namespace MelviRix.Math.Tests
             Assert.False(stored.Equals(new PowerCalcKey(0, 2, 4, 1, 3, 5, 2, 1, true)));
             Assert.Equal(stored.GetHashCode(), new PowerCalcKey(0, 2, 4, 1, 3, 5, 0, 1, true).GetHashCode());
 
-            var rms = new RmsCalcKey(0, 1, 0, 1, true);
-            Assert.True(rms.Equals(new RmsCalcKey(0, -1, 0, 1, true)));
-            Assert.False(rms.Equals(new RmsCalcKey(2, 1, 0, 1, true)));
-            Assert.False(rms.Equals(new RmsCalcKey(0, 1, 0, 2, true)));
+            var rmsKey = new RmsCalcKey(0, 1, 0, 1, true);
+            Assert.True(rmsKey.Equals(new RmsCalcKey(0, -1, 0, 1, true)));
+            Assert.False(rmsKey.Equals(new RmsCalcKey(2, 1, 0, 1, true)));
+            Assert.False(rmsKey.Equals(new RmsCalcKey(0, 1, 0, 2, true)));
         }
 
         [Fact]
