@@ -18,7 +18,8 @@ namespace MelviRix.Data.Provider
         protected bool statusExist;
 
         /// <summary>
-        /// Each channel keeps at most maxDataNum scans and drops the oldest beyond that.
+        /// Each channel keeps at most maxDataNum scans and drops the oldest beyond that; the data
+        /// is held as it comes, compressed or not.
         /// </summary>
         public MemDataProvider(List<TagInfo> tags, long startNo, DateTime startTime, double interval, int maxDataNum, bool statusExist, bool compressed)
         {
@@ -122,7 +123,9 @@ namespace MelviRix.Data.Provider
     }
 
     /// <summary>
-    /// The math cache's channels: one record per scan of the data file's range, kept in full.
+    /// The math cache's channels: one record per scan of the data file's range, kept in full in
+    /// memory (SaveCacheFile writes them out); the compression, read-only and display settings of
+    /// a data file do not apply to them.
     /// </summary>
     public class FileDataProvider : MemDataProvider
     {
