@@ -1,7 +1,7 @@
 // Stand-in for the Jace expression engine, which no registry serves: only the members that the
 // math library calls, written from its callers. Parsing and evaluation are handed on to NCalc
 // (package NCalcSync); only the functions added with AddFunction can be called, by name in any
-// case, and variables are looked up by name as written.
+// case, and variables are looked up by name in any case unless the engine is case sensitive.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,15 +22,17 @@ namespace Jace
     public class CalculationEngine
     {
         private readonly CultureInfo culture;
+        private readonly bool caseSensitive;
         private readonly Dictionary<string, Delegate> functions = new Dictionary<string, Delegate>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
-        /// The mode and the six flags are taken as the library passes them; every expression is
-        /// interpreted by NCalc, which keeps parsed expressions cached.
+        /// The mode and the first five flags are taken as the library passes them; every expression
+        /// is interpreted by NCalc, which keeps parsed expressions cached.
         /// </summary>
-        public CalculationEngine(CultureInfo culture, Execution.ExecutionMode executionMode, bool flag1, bool flag2, bool flag3, bool flag4, bool flag5, bool flag6)
+        public CalculationEngine(CultureInfo culture, Execution.ExecutionMode executionMode, bool flag1, bool flag2, bool flag3, bool flag4, bool flag5, bool caseSensitive)
         {
             this.culture = culture;
+            this.caseSensitive = caseSensitive;
         }
 
         public void AddFunction(string functionName, Func<double, double> function)
@@ -81,6 +83,10 @@ namespace Jace
                     args.Result = 0.0;
                 else if (variables.TryGetValue(name, out value))
                     args.Result = value;
+                else if (!caseSensitive)
+                    foreach (KeyValuePair<string, double> variable in variables)
+                        if (string.Equals(variable.Key, name, StringComparison.OrdinalIgnoreCase))
+                            args.Result = variable.Value;
             };
             expr.EvaluateFunction += (name, args) =>
             {

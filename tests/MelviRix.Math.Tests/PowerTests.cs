@@ -125,6 +125,13 @@ namespace MelviRix.Math.Tests
         }
 
         [Fact]
+        public void PowerFunctionFollowedByAnotherTermGivesThePowerValue()
+        {
+            // the rewritten expression is lower case, so c2 has to find C2
+            AssertNear(220, Run("U_FULL(C1,C2,C1,1)+C2*0")[0], "U_FULL plus C2*0");
+        }
+
+        [Fact]
         public void RefNamingNoChannelGivesNoValue()
         {
             var values = Run("U_FULL(C1,C2,C9,1)", "U_FULL(C1,C2,C1,1)");
