@@ -61,6 +61,11 @@ namespace MelviRix.Math
             {
                 this.chDict.Add(i, new PowerChannel((int)System.Math.Round(PowerChannel.cacheDataTimeLength / Interval)));
             }
+            // A math channel read by a power function is cached too; UpdateChValue keeps it current.
+            foreach (int chIndex in powerChannelList.Where(ch => !chDict.ContainsKey(ch)))
+            {
+                this.chDict.Add(chIndex, new PowerChannel((int)System.Math.Round(PowerChannel.cacheDataTimeLength / Interval)));
+            }
             this.refChDict.Clear();
             for (int i = 0; i < refChannelList.Count; i++)
             {
@@ -445,20 +450,15 @@ namespace MelviRix.Math
         }
 
         /// <summary>
-        /// Math channels are indexed after the raw tags, so chIdx - tagNum selects their TagConfig.
-        /// The engine runs over the whole range synchronously.
+        /// Math channels are indexed after the raw tags. Every math tag up to the last one that a
+        /// power function reads is computed, so the math channels keep their numbering and the
+        /// earlier channels they read. The engine runs over the whole range synchronously.
         /// </summary>
         protected IDataProvider ExecRawDataProviderMath(System.Collections.Generic.List<TagConfig> tagList, IDataProvider provider, long startNo, long endNo, List<string> variableNames, List<double> variableValues)
         {
             MathConfig mathConfig = new MathConfig();
             int tagNum = this.rawDataProvider.TagNum;
-            foreach (int chIdx in this.powerChannelList)
-            {
-                if (chIdx >= tagNum)
-                {
-                    mathConfig.TagList.Add(tagList[chIdx - tagNum]);
-                }
-            }
+            mathConfig.TagList.AddRange(tagList.Take(this.powerChannelList.Max() - tagNum + 1));
             HistoryMathEngine engine = new HistoryMathEngine(true, false);
             MathCalculationEx m = new MathCalculationEx();
             // Fast mode is used when raw channel 0 carries no data status. In that mode TLOG is

@@ -125,6 +125,21 @@ namespace MelviRix.Math.Tests
         }
 
         [Fact]
+        public void RefOnALaterMathChannelKeepsItsNumbering()
+        {
+            // A2 reads A1, so the run that prepares the REF data computes both
+            AssertNear(220, Run("C1*1", "A1*2", "U_FULL(C1,C2,A2,1)")[2], "U_FULL with REF A2");
+        }
+
+        [Fact]
+        public void MathChannelReadAsVoltageGivesItsPower()
+        {
+            var values = Run("C1*2", "U_FULL(A1,C2,C1,1)", "P_FULL(A1,C2,C1,1)");
+            AssertNear(440, values[1], "U_FULL of A1");
+            AssertNear(3810.5, values[2], "P_FULL of A1");
+        }
+
+        [Fact]
         public void PowerFunctionFollowedByAnotherTermGivesThePowerValue()
         {
             // the rewritten expression is lower case, so c2 has to find C2
