@@ -19,7 +19,7 @@ namespace MelviRix.Math
 			//增加计算函数
 			Context.Calculator.AddFunction("FREQ_HALF", (double U1) => {
 				//测量频率
-				return PowerCalculator.Instance.GetFreq(U1);
+				return PowerCalculator.Instance.GetFreq(U1, false);
 			});
 		}
 	}

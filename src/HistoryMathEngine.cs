@@ -561,8 +561,8 @@ namespace MelviRix.Math
                     List<ushort> statusList = null;
                     MakeLackDataList(dataNum, statusExist, out dataList, out statusList);
                     // Channels to be recomputed start as NaN with lost and null status, appended
-                    // from the measured origin.
-                    newCacheFileDataProvider.GetChannel(index).AppendData(measDataProvider.OriginNo, dataList, statusList);
+                    // from the range's start.
+                    newCacheFileDataProvider.GetChannel(index).AppendData(startNo, dataList, statusList);
                     skip = false;
                 }
             }

@@ -20,8 +20,8 @@ namespace MelviRix.Math
 				PowerCalcResult r;
 				// Passing false selects half-cycle mode, as in every "POWER Half" function here.
 				PowerCalculator.Instance.Calc3PhaseVector(U1, -1, -1, I1, -1, -1, REF, ACR, false, out r);
-				// Active power is scaled by 3/2 here, not 1/2 as in P_FULL.
-				double p = (r.Uacos * r.Iacos + r.Uasin * r.Iasin) * 3 / 2;
+				// Active power of the one phase, scaled by 1/2 as in IP_FULL.
+				double p = (r.Uacos * r.Iacos + r.Uasin * r.Iasin) / 2;
 				double u = System.Math.Sqrt((r.Uacos * r.Uacos + r.Uasin * r.Uasin) / 2);
 				// Active current is p divided by RMS voltage. A zero voltage gives infinity or
 				// NaN.

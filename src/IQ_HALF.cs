@@ -21,8 +21,8 @@ namespace MelviRix.Math
 				PowerCalcResult r;
 				// Only A-phase data is used, so the -1 channels do not affect the result.
 				PowerCalculator.Instance.Calc3PhaseVector(U1, -1, -1, I1, -1, -1, REF, ACR, false, out r);
-				// The reactive cross product is scaled by 3/2.
-				var q = (r.Uacos * r.Iasin - r.Uasin * r.Iacos) * 3 / 2;
+				// The reactive cross product of the one phase, scaled by 1/2 as in IQ_FULL.
+				var q = (r.Uacos * r.Iasin - r.Uasin * r.Iacos) / 2;
 				// Despite its name, s is the RMS voltage and not apparent power.
 				var s = System.Math.Sqrt((r.Uacos * r.Uacos + r.Uasin * r.Uasin) / 2);
 				// A zero voltage here gives infinity or NaN.

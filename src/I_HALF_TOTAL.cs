@@ -24,9 +24,9 @@ namespace MelviRix.Math
 				PowerCalculator.Instance.CalcPhaseRms(U1, I1, REF, ACR, false, out r1);
 				PowerCalculator.Instance.CalcPhaseRms(U2, I2, REF, ACR, false, out r2);
 				PowerCalculator.Instance.CalcPhaseRms(U3, I3, REF, ACR, false, out r3);
-				// The result is a plain sum of the three RMS values. For example, 5, 5 and 5 give
-				// 15.
-				return r1.Irms+r2.Irms+r3.Irms;
+				// The result is the mean of the three RMS values, as in I_FULL_TOTAL. For example,
+				// 4, 5 and 6 give 5.
+				return (r1.Irms+r2.Irms+r3.Irms) / 3;
 			}
 			);
 		}

@@ -148,12 +148,13 @@ namespace MelviRix.Math
         /// <summary>
         /// ACR is given in milliseconds. A result is produced only on data numbers that are
         /// multiples of ACR in samples; every other sample returns 0. Example: ACR 1 at Interval
-        /// 0.0001 gives a window every 10 samples.
+        /// 0.0001 gives a window every 10 samples. An ACR below one sample period gives a window
+        /// every sample.
         /// </summary>
         public int CalcDataNum(double tagIndex, double refTagIndex, double ACR, bool fullPeriod)
         {
             int dataNum = 0;
-            int sampleNum = (int)System.Math.Round(ACR / 1000 / Interval);
+            int sampleNum = System.Math.Max(1, (int)System.Math.Round(ACR / 1000 / Interval));
             if (sampleNum > 0)
             {
                 PowerChannel ch = GetPowerItem(tagIndex);
@@ -173,12 +174,15 @@ namespace MelviRix.Math
             return ch?.TakeLastDataList(dataNum);
         }
 
-        public double GetFreq(double tagIndex)
+        /// <summary>
+        /// The frequency of the last full period, or with fullPeriod false of the last half period.
+        /// </summary>
+        public double GetFreq(double tagIndex, bool fullPeriod = true)
         {
             PowerChannel ch = this.GetPowerItem(tagIndex);
             PowerRefChannel refCh = this.GetPowerRefCh(tagIndex);
             long dataNo = ch.GetNewestDataNo();
-            int dataNum = refCh.GetFullPeriodDataNum(dataNo);
+            int dataNum = fullPeriod ? refCh.GetFullPeriodDataNum(dataNo) : refCh.GetHalfPeriodDataNum(dataNo) * 2;
             if (dataNum <= 0)
             {
                 return double.NaN;
@@ -227,6 +231,8 @@ namespace MelviRix.Math
 
         int cacheCosN = -1;
         int cacheSinN = -1;
+        bool cacheCosFullPeriod;
+        bool cacheSinFullPeriod;
 
         Dictionary<int, double> cacheCosDict = new Dictionary<int, double>();
         Dictionary<int, double> cacheSinDict = new Dictionary<int, double>();
@@ -237,9 +243,9 @@ namespace MelviRix.Math
             int N = data.Count;
             // Over N samples the kernel covers one full cycle (2π) or half a cycle (π).
             double step = fullPeriod ? 2 * System.Math.PI / N : System.Math.PI / N;
-            // The table is rebuilt only when N changes. It is shared across all channels and
-            // calls.
-            if (N != cacheCosN)
+            // The table is rebuilt only when N or the period kind changes. It is shared across
+            // all channels and calls.
+            if (N != cacheCosN || fullPeriod != cacheCosFullPeriod)
             {
                 cacheCosDict.Clear();
                 for (int k = 0; k < N; k++)
@@ -247,6 +253,7 @@ namespace MelviRix.Math
                     cacheCosDict[k] = System.Math.Cos(k * step);
                 }
                 cacheCosN = N;
+                cacheCosFullPeriod = fullPeriod;
             }
             for (int k = 0; k < N; k++)
             {
@@ -263,7 +270,7 @@ namespace MelviRix.Math
             double integration = 0;
             int N = data.Count;
             double step = fullPeriod ? 2 * System.Math.PI / N : System.Math.PI / N;
-            if (N != cacheSinN)
+            if (N != cacheSinN || fullPeriod != cacheSinFullPeriod)
             {
                 cacheSinDict.Clear();
                 for (int k = 0; k < N; k++)
@@ -271,6 +278,7 @@ namespace MelviRix.Math
                     cacheSinDict[k] = System.Math.Sin(k * step);
                 }
                 cacheSinN = N;
+                cacheSinFullPeriod = fullPeriod;
             }
             for (int k = 0; k < N; k++)
             {
@@ -503,7 +511,7 @@ namespace MelviRix.Math
 
         /// <summary>
         /// A field equal to -1 in other matches any value on this side. REF, ACR and fullPeriod
-        /// must always match exactly.
+        /// must always match exactly, so they alone make the hash.
         /// </summary>
         public bool Equals(PowerCalcKey other)
         {
@@ -538,13 +546,7 @@ namespace MelviRix.Math
 
         public override int GetHashCode()
         {
-            int hash = this.U1.GetHashCode();
-            hash ^= this.U2.GetHashCode();
-            hash ^= this.U3.GetHashCode();
-            hash ^= this.I1.GetHashCode();
-            hash ^= this.I2.GetHashCode();
-            hash ^= this.I3.GetHashCode();
-            hash ^= this.REF.GetHashCode();
+            int hash = this.REF.GetHashCode();
             hash ^= this.ACR.GetHashCode();
             hash ^= this.fullPeriod.GetHashCode();
             return hash;
@@ -630,9 +632,7 @@ namespace MelviRix.Math
 
         public override int GetHashCode()
         {
-            int hash = this.U.GetHashCode();
-            hash ^= this.I.GetHashCode();
-            hash ^= this.REF.GetHashCode();
+            int hash = this.REF.GetHashCode();
             hash ^= this.ACR.GetHashCode();
             hash ^= this.fullPeriod.GetHashCode();
             return hash;

@@ -93,8 +93,8 @@ namespace MelviRix.Math
 
                             if (double.IsNaN(value))
                             {
-                                // A NaN result is returned with status 512. A finite result gets
-                                // status 0.
+                                // A NaN result, like a failed evaluation, is returned with status
+                                // 512. A finite result gets status 0.
                                 decardStatus = 512;
                             }
                             else
@@ -104,6 +104,7 @@ namespace MelviRix.Math
                         }
                         catch (Exception)
                         {
+                            decardStatus = 512;
                         }
                         result = new Tuple<double, ushort>(value, decardStatus);
                     }
@@ -190,10 +191,10 @@ namespace MelviRix.Math
                     if (startIndex == 0)
                     {
                         leftBracket = exp.IndexOf('(', startIndex);
-                        if (leftBracket == startIndex + funcName.Length)
+                        if (leftBracket == startIndex + funcName.Length && exp.IndexOf(')', startIndex) > leftBracket)
                         {
                             // The arguments end at the first ')' after the name. Text after it is
-                            // kept as remain.
+                            // kept as remain. Without a ')' the call is left unchanged.
                             rightBracket = exp.IndexOf(')', startIndex);
                             remain = exp.Substring(rightBracket + 1);
                             string[] variableNames = exp.Substring(leftBracket + 1, rightBracket - leftBracket - 1).Split(',');

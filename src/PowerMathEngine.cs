@@ -498,12 +498,11 @@ namespace MelviRix.Math
 
         /// <summary>
         /// Returns the index i where the samples from i to i+1 cross value, or -1 if there is none.
-        /// Reading idx+1 needs idx below Count-1.
         /// </summary>
         protected int FindNearestPoint(List<float> valueList, double value, int startIndex)
         {
             int resultIndex = -1;
-            for (int idx = startIndex; (idx < valueList.Count) && (resultIndex < 0); idx++)
+            for (int idx = startIndex; (idx < valueList.Count - 1) && (resultIndex < 0); idx++)
             {
                 if ((valueList[idx] >= value && valueList[idx + 1] < value)
                     || (valueList[idx] <= value && valueList[idx + 1] > value))
@@ -575,10 +574,10 @@ namespace MelviRix.Math
                 int bracketIdx = expr.IndexOf('(', funcNameIdx);
                 // The '(' must immediately follow the function name, so "post_full (..." with a
                 // space is rejected.
-                if (bracketIdx == funcNameIdx + funcName.Length)
+                if (bracketIdx == funcNameIdx + funcName.Length && expr.IndexOf(')', funcNameIdx) > bracketIdx)
                 {
                     // The closing ')' is searched from the name, which assumes there are no nested
-                    // parentheses inside the arguments.
+                    // parentheses inside the arguments; without one the expression is rejected.
                     int closeBracketIdx = expr.IndexOf(')', funcNameIdx);
 
                     //获取函数参数数据(源数据、起始时间、终止时间)
@@ -587,9 +586,8 @@ namespace MelviRix.Math
                     if (parameters.Length == 3)
                     {
                         refTagIndex = GetTagIndex(parameters[0].Trim(), access);
-                        // Only the exact argument names t1 and t2 are accepted. A tag index of 0
-                        // also counts as failure.
-                        bSuccess = ((refTagIndex > 0) && (parameters[1].Trim().ToLower() == "t1") && (parameters[2].Trim().ToLower() == "t2"));
+                        // Only the exact argument names t1 and t2 are accepted.
+                        bSuccess = ((refTagIndex >= 0) && (parameters[1].Trim().ToLower() == "t1") && (parameters[2].Trim().ToLower() == "t2"));
                     }
                 }
             }

@@ -205,10 +205,9 @@ namespace MelviRix.Math
 
         public int FindZeroIndex(long dataNo)
         {
-            // Returns the last crossing at or before dataNo. A result of -1 means none is known,
-            // and -2 means no crossing lies after dataNo either.
-            int iIndex = this.zeroIndexList.FindIndex(z => z > dataNo) - 1;
-            return iIndex;
+            // Returns the last crossing at or before dataNo. A result of -1 means none is known.
+            int iIndex = this.zeroIndexList.FindIndex(z => z > dataNo);
+            return (iIndex < 0 ? this.zeroIndexList.Count : iIndex) - 1;
         }
 
         private double GetAbsMax(List<double> list)

@@ -33,8 +33,9 @@ namespace MelviRix.Math
                 // -1 fills the unused phase b and c inputs; only phase a parts are read below.
                 PowerCalculator.Instance.Calc3PhaseVector(U1, -1, -1, I1, -1, -1, REF, ACR, true, out pc);
                 double UI = (pc.Uacos * pc.Iasin - pc.Uasin * pc.Iacos) / 2;
-                // S² − P² can round slightly below zero when the factor is near one, giving NaN.
-                double q = System.Math.Sqrt(pr1.S * pr1.S - pr1.P * pr1.P);
+                // S² − P² can round slightly below zero when the factor is near one; that counts as
+                // zero.
+                double q = System.Math.Sqrt(System.Math.Max(0, pr1.S * pr1.S - pr1.P * pr1.P));
                 if (UI < 0)
                 {
                     q = -q;

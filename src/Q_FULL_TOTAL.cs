@@ -45,10 +45,10 @@ namespace MelviRix.Math
                 double UbIb = (pc.Ubcos * pc.Ibsin - pc.Ubsin * pc.Ibcos) / 2;
                 double UcIc = (pc.Uccos * pc.Icsin - pc.Ucsin * pc.Iccos) / 2;
                 // Magnitude includes harmonics because S and P come from RMS values; rounding can
-                // make S² − P² slightly negative, which gives NaN.
-                double q1 = System.Math.Sqrt(pr1.S * pr1.S - pr1.P * pr1.P);
-                double q2 = System.Math.Sqrt(pr2.S * pr2.S - pr2.P * pr2.P);
-                double q3 = System.Math.Sqrt(pr3.S * pr3.S - pr3.P * pr3.P);
+                // make S² − P² slightly negative, which counts as zero.
+                double q1 = System.Math.Sqrt(System.Math.Max(0, pr1.S * pr1.S - pr1.P * pr1.P));
+                double q2 = System.Math.Sqrt(System.Math.Max(0, pr2.S * pr2.S - pr2.P * pr2.P));
+                double q3 = System.Math.Sqrt(System.Math.Max(0, pr3.S * pr3.S - pr3.P * pr3.P));
                 if (UaIa < 0)
                 {
                     q1 = -q1;
@@ -67,7 +67,7 @@ namespace MelviRix.Math
                 double p = pr1.P + pr2.P + pr3.P;
                 // The magnitude is √(ΣS² − ΣP²), for example S of 30 and P of 24 give 18, not the
                 // sum of the per-phase magnitudes.
-                double q = System.Math.Sqrt(s * s - p * p);
+                double q = System.Math.Sqrt(System.Math.Max(0, s * s - p * p));
                 if (q4 < 0)
                     q = -q;
                 double rr = q;

@@ -40,9 +40,8 @@ namespace MelviRix.Math
 
                 // Q is used only for its sign, so its scaling does not matter.
                 double Q = (powerresult.Uacos * powerresult.Iasin - powerresult.Uasin * powerresult.Iacos) / 2;
-                // If rounding makes P exceed S, the square root argument is negative and yields
-                // NaN.
-                double q = System.Math.Sqrt(rmsresult.S * rmsresult.S - rmsresult.P * rmsresult.P);
+                // If rounding makes P exceed S, the square root argument counts as zero.
+                double q = System.Math.Sqrt(System.Math.Max(0, rmsresult.S * rmsresult.S - rmsresult.P * rmsresult.P));
 
                 // A positive cross product means current leads voltage. Q of exactly zero keeps
                 // the positive magnitude.

@@ -47,9 +47,10 @@ namespace MelviRix.Math
                 double a = (powerresult.Uacos * powerresult.Iasin - powerresult.Uasin * powerresult.Iacos) / 2;
                 double b = (powerresult.Ubcos * powerresult.Ibsin - powerresult.Ubsin * powerresult.Ibcos) / 2;
                 double c = (powerresult.Uccos * powerresult.Icsin - powerresult.Ucsin * powerresult.Iccos) / 2;
-                double qa = System.Math.Sqrt(r1.S * r1.S - r1.P * r1.P);
-                double qb = System.Math.Sqrt(r2.S * r2.S - r2.P * r2.P);
-                double qc = System.Math.Sqrt(r3.S * r3.S - r3.P * r3.P);
+                // If rounding makes P exceed S, the square root argument counts as zero.
+                double qa = System.Math.Sqrt(System.Math.Max(0, r1.S * r1.S - r1.P * r1.P));
+                double qb = System.Math.Sqrt(System.Math.Max(0, r2.S * r2.S - r2.P * r2.P));
+                double qc = System.Math.Sqrt(System.Math.Max(0, r3.S * r3.S - r3.P * r3.P));
 
                 if (a < 0) qa = -qa;
                 if (b < 0) qb = -qb;
@@ -62,7 +63,7 @@ namespace MelviRix.Math
                 double p = r1.P + r2.P + r3.P;
                 // The magnitude comes from the summed S and P, not from Q. With mixed-sign phases,
                 // |q| can differ from |Q|.
-                double q = System.Math.Sqrt(s * s - p * p);
+                double q = System.Math.Sqrt(System.Math.Max(0, s * s - p * p));
 
                 if (Q < 0)
                 {

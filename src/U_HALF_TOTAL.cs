@@ -8,7 +8,7 @@ namespace MelviRix.Math
     public class U_HALF_TOTAL : Function
     {
         /// <summary>
-        /// Sum of the three phase-voltage RMS values.
+        /// Mean of the three phase-voltage RMS values.
         /// </summary>
         public U_HALF_TOTAL()
         {
@@ -35,8 +35,8 @@ namespace MelviRix.Math
                 PowerCalculator.Instance.CalcPhaseRms(U2, I2, REF, ACR, false, out result2);
                 PowerCalculator.Instance.CalcPhaseRms(U3, I3, REF, ACR, false, out result3);
 
-                // This is a plain sum, not an average. Example: three phases at 220 V return 660.
-                return result.Urms + result2.Urms + result3.Urms;
+                // The mean, as in U_FULL_TOTAL. Example: three phases at 220 V return 220.
+                return (result.Urms + result2.Urms + result3.Urms) / 3;
             }));
         }
     }

@@ -79,6 +79,12 @@ namespace MelviRix.Math.Tests
             engine.StartMath(false);
             engine.Execute(null, 0, 249);
             Assert.Equal(Expected(after, (c1, c2) => c1 * 2).Take(250), Recording.Values(result, after, 0).Take(250));
+
+            // a range that starts after the recording's first scan is recomputed from its start
+            result = engine.Setup("", 50, 249, names, times, after, Recording.Config("C1*2", "C1+C2+1"), calc);
+            engine.Execute(null, 50, 249);
+            Assert.Equal(50, result.GetChannel(after.TagNum).GetOriginNo());
+            Assert.Equal(Expected(after, (c1, c2) => c1 * 2).Skip(50).Take(200), Recording.Values(result, after, 0).Skip(50).Take(200));
         }
 
         [Fact]

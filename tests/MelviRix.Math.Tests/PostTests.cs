@@ -107,6 +107,8 @@ namespace MelviRix.Math.Tests
             Assert.Equal(2, engine.NearestPoint(values, 2.5, 1));
             Assert.Equal(3, engine.NearestPoint(values, 2.5, 3));
             Assert.Equal(2, engine.NearestPoint(values, 2, 1));
+            // no crossing after the start, the last sample on the value
+            Assert.Equal(-1, engine.NearestPoint(new List<float>() { 1, 2, 3, 2.5f }, 2.5, 2));
 
             float min, max;
             int minIndex, maxIndex;
@@ -136,8 +138,8 @@ namespace MelviRix.Math.Tests
             Assert.False(engine.ParsePost("POST_FULL(A1,T1)", "post_full", out refTagIndex));
             Assert.False(engine.ParsePost("POST_FULL(X1,T1,T2)", "post_full", out refTagIndex));
             Assert.False(engine.ParsePost("POST_FULL(A9,T1,T2)", "post_full", out refTagIndex));
-            // the first tag, index 0, counts as no channel
-            Assert.False(engine.ParsePost("POST_FULL(C1,T1,T2)", "post_full", out refTagIndex));
+            Assert.True(engine.ParsePost("POST_FULL(C1,T1,T2)", "post_full", out refTagIndex));
+            Assert.Equal(0, refTagIndex);
         }
     }
 }

@@ -106,14 +106,48 @@ namespace MelviRix.Math.Tests
             var half = full.Select(e => e.Replace("_FULL", "_HALF")).ToList();
             var values = Run(full.Concat(half).ToArray());
 
-            // The single-phase P, Q, S, IP and IQ scale the power by 3/2 instead of 1/2; the U and I
-            // totals sum the phases where the full-cycle ones average them.
-            string[] tripled = { "P_HALF(", "Q_HALF(", "S_HALF(", "IP_HALF(", "IQ_HALF(", "U_HALF_TOTAL(", "I_HALF_TOTAL(" };
+            // The single-phase P, Q and S scale the power by 3/2 instead of 1/2; IP and IQ give the
+            // phase's currents and the U and I totals the mean of the phases, as the full-cycle ones.
+            string[] tripled = { "P_HALF(", "Q_HALF(", "S_HALF(" };
             for (int index = 0; index < full.Count; index++)
             {
                 double factor = tripled.Any(t => half[index].StartsWith(t)) ? 3 : 1;
                 AssertNear(values[index][900] * factor, values[full.Count + index], half[index]);
             }
+        }
+
+        [Fact]
+        public void FreqHalfIsTheFrequencyOfTheLastHalfCycle()
+        {
+            // with an offset the positive half cycles last about 12 ms and the negative ones 8 ms
+            var measured = Recording.Measured(2000, false, t => 311 * System.Math.Sin(2 * System.Math.PI * 50 * t) + 100);
+            var result = Recording.RunPower(measured, new List<double>() { 0, 0 }, "FREQ_FULL(C1)", "FREQ_HALF(C1)");
+            AssertNear(50, Recording.Values(result, measured, 0).Skip(100).ToList(), "FREQ_FULL");
+            var half = Recording.Values(result, measured, 1).Skip(100).ToList();
+            Assert.InRange(half.Min(), 40, 43);
+            Assert.InRange(half.Max(), 60, 63);
+        }
+
+        [Fact]
+        public void ReactivePowerOfAResistivePhaseIsZeroNotNaN()
+        {
+            // currents in phase with their voltages on C2 and C4, leading by 30° on C6; the
+            // amplitude changes, so S² - P² rounds below zero at some scans
+            var measured = Recording.Measured(2000, false,
+                t => (1 + t) * 311 * System.Math.Sin(2 * System.Math.PI * 50 * t),
+                t => (1 + t) * 311 * System.Math.Sin(2 * System.Math.PI * 50 * t) / 2,
+                t => (1 + t) * 311 * System.Math.Sin(2 * System.Math.PI * 50 * t - 2 * System.Math.PI / 3),
+                t => (1 + t) * 311 * System.Math.Sin(2 * System.Math.PI * 50 * t - 2 * System.Math.PI / 3) / 2,
+                t => 311 * System.Math.Sin(2 * System.Math.PI * 50 * t - 4 * System.Math.PI / 3),
+                t => 14.14 * System.Math.Sin(2 * System.Math.PI * 50 * t - 4 * System.Math.PI / 3 + System.Math.PI / 6));
+            string[] expressions = { "Q_FULL_PHASE(C1,C2,C1,1)", "Q_HALF_PHASE(C1,C2,C1,1)", "Q_FULL_TOTAL(C1,C2,C3,C4,C3,C4,C1,1)", "Q_HALF_TOTAL(C1,C2,C3,C4,C3,C4,C1,1)",
+                "Q_FULL_TOTAL(C1,C2,C3,C4,C5,C6,C1,1)", "Q_HALF_TOTAL(C1,C2,C3,C4,C5,C6,C1,1)" };
+            var result = Recording.RunPower(measured, new List<double>() { 0, 0 }, expressions);
+            for (int index = 0; index < 4; index++)
+                Assert.All(Recording.Values(result, measured, index).Skip(100).Take(1880), v => Assert.Equal(0, v, 0.1));
+            // the leading phase alone gives the sign of the total
+            for (int index = 4; index < 6; index++)
+                Assert.All(Recording.Values(result, measured, index).Skip(100).Take(1880), v => Assert.True(v < 0, expressions[index]));
         }
 
         [Fact]
@@ -161,7 +195,7 @@ namespace MelviRix.Math.Tests
             // holds only the new amplitude, so no result is kept from an earlier scan.
             var measured = Recording.ThreePhase(2000, t => t < 1 ? 1 : 2);
             var result = Recording.RunPower(measured, new List<double>() { 0, 0 }, "U_FULL" + Single, "P_FULL" + Single, "U_HALF" + Single);
-            for (long no = 100; no < 1980; no++)
+            for (long no = 100; no < 2000; no++)
             {
                 if (no < 1000)
                     Assert.Equal(220, Recording.Value(result, 6, no), 0.5);
@@ -217,10 +251,11 @@ namespace MelviRix.Math.Tests
         [Fact]
         public void CosSinIntegrationGivesTheFundamentalOverFullAndHalfPeriods()
         {
+            // the same number of samples over a full and then over a half period
             foreach (bool fullPeriod in new[] { true, false })
             {
-                int n = fullPeriod ? 20 : 10;
-                List<double> data = Enumerable.Range(0, n).Select(k => 10 * System.Math.Cos(System.Math.PI * k / 10 + 0.5)).ToList();
+                int n = 20;
+                List<double> data = Enumerable.Range(0, n).Select(k => 10 * System.Math.Cos((fullPeriod ? 2 : 1) * System.Math.PI * k / 20 + 0.5)).ToList();
                 Assert.Equal(10 * System.Math.Cos(0.5), PowerCalculator.Instance.CalcCosIntegration(data, fullPeriod), 9);
                 Assert.Equal(-10 * System.Math.Sin(0.5), PowerCalculator.Instance.CalcSinIntegration(data, fullPeriod), 9);
             }
