@@ -22,10 +22,10 @@ namespace MelviRix.Math
         /// </summary>
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction(Name, (Func<double, double>)((x) =>
+            Context.Calculator.AddFunction(Name, (x) =>
                 {
                     return System.Math.Abs(x);
-                }));
+                });
         }
     }
 }

@@ -35,10 +35,10 @@ namespace MelviRix.Math
         {
             // The tag index arrives as a double and is truncated to int before the newest value is
             // read.
-            Context.Calculator.AddFunction("BUTTER", (Func<double, double, double, double, double>)((tagIndex, filterType, freq1, freq2) =>
+            Context.Calculator.AddFunction("BUTTER", (tagIndex, filterType, freq1, freq2) =>
                 {
                     return butterworthFilterCalc.Calc(tagIndex, filterType, freq1, freq2, Context.DataAccess.GetNewestTagData((int)tagIndex), Context.DataAccess.GetNewestDataTime());
-                }));
+                });
         }
 
         /// <summary>

@@ -165,7 +165,7 @@ namespace MelviRix.Math
             if (dataTime != preProcessDataTime)
             {
                 filterSrcData[0] = value;
-                FilterProxy.Filter(filterSrcData, 1, sampleRate, (ushort)filterType,
+                FilterProxy.Filter(filterSrcData, 1, sampleRate, filterType,
                     freq1, freq2, filterDstData, ref filterInfo);
                 preProcessDataTime = dataTime;
             }

@@ -21,10 +21,10 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             // U1 is passed to the shared PowerCalculator as a double tag index.
-            Context.Calculator.AddFunction("FREQ_FULL", (Func<double, double>)((U1) =>
+            Context.Calculator.AddFunction("FREQ_FULL", (U1) =>
             {
                 return PowerCalculator.Instance.GetFreq(U1);
-            }));
+            });
         }
     }
 }

@@ -576,7 +576,7 @@ namespace MelviRix.Math
                 this.cacheData.interval = cacheFileDataProvider.Interval;
                 for (int index = 0; index < cacheFileDataProvider.TagNum; index++)
                 {
-                    List<float> dataList = cacheFileDataProvider.GetChannel(index).GetDataList() as List<float>;
+                    List<float> dataList = cacheFileDataProvider.GetChannel(index).GetDataList();
                     this.cacheData.dataListList.Add(dataList);
                 }
             }

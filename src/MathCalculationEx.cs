@@ -94,7 +94,7 @@ namespace MelviRix.Math
                         // errors are never reported in fast mode.
                         try
                         {
-                            val = (double)calculator.Calculate(tag.expression, variables);
+                            val = calculator.Calculate(tag.expression, variables);
                         }
                         catch (Exception)
                         {

@@ -26,8 +26,7 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("PF_HALF_ZERO", 
-                (Func<double, double, double, double, 
-                    double, double, double, double, double>)((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                 {
                     // Ua/Ub and Ia/Ib are the cosine and sine parts of the zero-sequence phasor,
                     // each being the plain mean of the three phases.
@@ -49,7 +48,7 @@ namespace MelviRix.Math
                     double SS = System.Math.Sqrt(PP*PP + QQ*QQ);
                     // The sign follows PP, so the range is -1 to 1.
                     return PP/SS; //功率因数
-                }));
+                });
         }
     }
 }

@@ -29,10 +29,10 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             // The registered body ignores all three arguments and returns NaN for any call.
-            Context.Calculator.AddFunction("POST_HALF", (Func<double, double, double, double>)((U, T1, T2) =>
+            Context.Calculator.AddFunction("POST_HALF", (U, T1, T2) =>
             {
                 return double.NaN;
-            }));
+            });
         }
     }
 }

@@ -25,8 +25,8 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             
-            Context.Calculator.AddFunction("P_HALF", (Func<double, double, double, double, double>)
-                                                                ((U1, I1, REF, ACR) =>
+            Context.Calculator.AddFunction("P_HALF",
+                                                                (U1, I1, REF, ACR) =>
                                                                 {
                                                                     PowerCalcResult result;
 
@@ -37,7 +37,7 @@ namespace MelviRix.Math
                                                                     // it to a three-phase equivalent. Example:
                                                                     // U=(311,0), I=(14.14,0) gives 311·14.14·1.5 ≈ 6597.
                                                                     return ((result.Uacos*result.Iacos + result.Uasin*result.Iasin)* 3d / 2);
-                                                                }));
+                                                                });
         }
     }
 }

@@ -27,8 +27,7 @@ namespace MelviRix.Math
         {
             
             Context.Calculator.AddFunction("P_HALF_NEG", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                 {
                                                                     PowerCalcResult result;
                                                                     //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -48,7 +47,7 @@ namespace MelviRix.Math
                                                                     // 0 here.
                                                                     return ((UAa * IAa + UAb * IAb) * 3 / 2);
 
-                                                                }));
+                                                                });
         }
     }
 }

@@ -27,7 +27,7 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("P_HALF_PHASE",
-                (Func<double, double, double, double, double>)((U1, I1, REF, ACR) =>
+                (U1, I1, REF, ACR) =>
                 {
                     // Only the P field of the RMS result is read. The same REF and ACR values are
                     // used here as in the other half-cycle functions.
@@ -37,7 +37,7 @@ namespace MelviRix.Math
                     PowerCalculator.Instance.CalcPhaseRms(U1, I1, REF, ACR, false, out result);
 
                     return result.P;
-                }));
+                });
         }
     }
 }

@@ -27,8 +27,7 @@ namespace MelviRix.Math
         {
             
             Context.Calculator.AddFunction("P_HALF_POS", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                 {
                                                                     PowerCalcResult result;
 
@@ -48,7 +47,7 @@ namespace MelviRix.Math
                                                                     // are directly comparable.
                                                                     return ((UAa * IAa + UAb * IAb) * 3 / 2);
 
-                                                                }));
+                                                                });
         }
     }
 }

@@ -28,7 +28,6 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("P_HALF_TOTAL",
-                (Func<double, double, double, double, double, double, double, double, double>)(
                     (U1, I1, U2, I2, U3, I3, REF, ACR) =>
                     {
                         RmsCalcResult result;
@@ -43,7 +42,7 @@ namespace MelviRix.Math
                         // Each phase keeps its own sign, so a reverse-flowing phase reduces the
                         // total.
                         return result.P + result2.P + result3.P;
-                    }));
+                    });
         }
     }
 }

@@ -26,8 +26,7 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("P_HALF_ZERO", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                 {
                                                                     PowerCalcResult result;
                                                                     //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -45,7 +44,7 @@ namespace MelviRix.Math
                                                                     double PP = (Ua * Ia + Ub * Ib) * 3d / 2;
                                                                     return PP;
 
-                                                                }));
+                                                                });
         }
     }
 }

@@ -89,7 +89,7 @@ namespace MelviRix.Math
                         this.currentMathTagIndex = mathTagIndex;
                         try
                         {
-                            value = (double)calculator.Calculate(tagConfig.expression, variables);
+                            value = calculator.Calculate(tagConfig.expression, variables);
 
                             if (double.IsNaN(value))
                             {

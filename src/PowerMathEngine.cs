@@ -126,7 +126,7 @@ namespace MelviRix.Math
             if (u_full_idx >= 0)
             {
                 IChannel ch = fullDataProvider.GetChannel(u_full_idx);
-                List<float> valueList = ch.GetDataList() as List<float>;
+                List<float> valueList = ch.GetDataList();
                 long firstNo = ch.GetOriginNo();
                 long lastNo = ch.GetNextNo() - 1;
 
@@ -337,8 +337,8 @@ namespace MelviRix.Math
             IChannel srcCh = fullDataProvider.GetChannel(srcTagIndex);
             IChannel dstCh = fullDataProvider.GetChannel(dstTagIndex);
 
-            List<float> srcList = srcCh.GetDataList() as List<float>;
-            List<float> dstList = dstCh.GetDataList() as List<float>;
+            List<float> srcList = srcCh.GetDataList();
+            List<float> dstList = dstCh.GetDataList();
 
             long srcFirstNo = srcCh.GetOriginNo();
             long dstFirstNo = dstCh.GetOriginNo();

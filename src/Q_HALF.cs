@@ -25,7 +25,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("Q_HALF", (Func<double, double, double, double, double>)((U1, I1, REF, ACR) =>
+            Context.Calculator.AddFunction("Q_HALF", (U1, I1, REF, ACR) =>
             {
                 PowerCalcResult result;
 
@@ -35,7 +35,7 @@ namespace MelviRix.Math
                 // A positive result means current leads voltage. It uses the same 3/2 scaling as
                 // P_HALF, so P_HALF and Q_HALF combine into S_HALF.
                 return (result.Uacos * result.Iasin - result.Uasin * result.Iacos) * 3d / 2;
-            }));
+            });
         }
     }
 }

@@ -26,8 +26,7 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("Q_HALF_NEG", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                  {
                                                                      PowerCalcResult result;
                                                                      //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -44,7 +43,7 @@ namespace MelviRix.Math
                                                                      // the same sign convention as Q_HALF. Example:
                                                                      // UA=(311,0), IA=(0,10) gives 311·10·1.5 = 4665.
                                                                      return ((UAa * IAb - UAb * IAa) * 3 / 2);
-                                                                 }));
+                                                                 });
         }
     }
 }

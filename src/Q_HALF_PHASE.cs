@@ -25,7 +25,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("Q_HALF_PHASE", (Func<double, double, double, double, double>)((U1, I1, REF, ACR) =>
+            Context.Calculator.AddFunction("Q_HALF_PHASE", (U1, I1, REF, ACR) =>
             {
                 RmsCalcResult rmsresult;
 
@@ -51,7 +51,7 @@ namespace MelviRix.Math
                 }
 
                 return q;
-            }));
+            });
         }
     }
 }

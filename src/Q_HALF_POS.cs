@@ -27,7 +27,7 @@ namespace MelviRix.Math
         {
             
             Context.Calculator.AddFunction("Q_HALF_POS",
-                (Func<double, double, double, double, double, double, double, double, double>) ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                     {
                         PowerCalcResult result;
                         //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -50,7 +50,7 @@ namespace MelviRix.Math
                         // Here the sign is positive when the sequence current leads the sequence
                         // voltage.
                         return ((UAa*IAb - UAb*IAa)*3/2);
-                    }));
+                    });
         }
     }
 }

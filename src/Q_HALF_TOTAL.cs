@@ -26,7 +26,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("Q_HALF_TOTAL", (Func<double, double, double, double, double, double, double, double, double>)((U1, I1, U2, I2, U3, I3, REF, ACR) =>
+            Context.Calculator.AddFunction("Q_HALF_TOTAL", (U1, I1, U2, I2, U3, I3, REF, ACR) =>
             {
                 RmsCalcResult r1;
                 RmsCalcResult r2;
@@ -71,7 +71,7 @@ namespace MelviRix.Math
                 }
 
                 return q;
-            }));
+            });
         }
     }
 }

@@ -26,8 +26,7 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("Q_HALF_ZERO", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                 ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                 (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                   {
                                                                       PowerCalcResult result;
                                                                       //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -42,7 +41,7 @@ namespace MelviRix.Math
                                                                       // convention matches Q_HALF.
                                                                       double QQ = (Ua*Ib - Ub*Ia)*3d/2;
                                                                       return QQ;
-                                                                  }));
+                                                                  });
         }
     }
 }

@@ -30,7 +30,7 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("RMS_HALF", 
-                (Func<double, double, double, double>)((I1, REF, ACR) =>
+                (I1, REF, ACR) =>
                 {
                     PowerCalcResult result;
                     // I1 is passed in the first voltage slot, so its phasor lands in the Ua
@@ -39,7 +39,7 @@ namespace MelviRix.Math
                     // Peak components over √2 give RMS. Example: (311,0) gives sqrt(311²/2) ≈
                     // 219.9.
                     return System.Math.Sqrt((result.Uacos*result.Uacos + result.Uasin*result.Uasin)/2d);
-                }));
+                });
         }
     }
 }

@@ -24,7 +24,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("S_HALF", (Func<double, double, double, double, double>)((U1, I1, REF, ACR) =>
+            Context.Calculator.AddFunction("S_HALF", (U1, I1, REF, ACR) =>
             {
                 PowerCalcResult result;
 
@@ -37,7 +37,7 @@ namespace MelviRix.Math
 
                 // The result is always non-negative. Example: WP=3, WQ=4 gives 5.
                 return System.Math.Sqrt(WP * WP + WQ * WQ);
-            }));
+            });
         }
     }
 }

@@ -27,8 +27,7 @@ namespace MelviRix.Math
         {
             
             Context.Calculator.AddFunction("S_HALF_NEG", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                 ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                 (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                  {
                      PowerCalcResult result;
                      //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -46,7 +45,7 @@ namespace MelviRix.Math
                      // This is a magnitude, so it is never negative. With a balanced
                      // positive-sequence input it is 0.
                      return System.Math.Sqrt(WP * WP + WQ * WQ);
-                 }));
+                 });
         }
     }
 }

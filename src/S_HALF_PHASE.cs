@@ -25,7 +25,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("S_HALF_PHASE", (Func<double, double, double, double, double>)((U1, I1, REF, ACR) =>
+            Context.Calculator.AddFunction("S_HALF_PHASE", (U1, I1, REF, ACR) =>
             {
                 RmsCalcResult result;
 
@@ -34,7 +34,7 @@ namespace MelviRix.Math
                 // S comes from the RMS calculation, so it can differ from S_HALF, which is built
                 // from fundamental phasors.
                 return result.S;
-            }));
+            });
         }
     }
 }

@@ -27,8 +27,7 @@ namespace MelviRix.Math
         {
             
             Context.Calculator.AddFunction("S_HALF_POS", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                 {
                                                                     PowerCalcResult result;
                                                                     //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -49,7 +48,7 @@ namespace MelviRix.Math
                                                                     double WQ = (UAa*IAb - UAb*IAa)*3/2;
 
                                                                     return System.Math.Sqrt(WP*WP + WQ*WQ);
-                                                                }));
+                                                                });
         }
     }
 }

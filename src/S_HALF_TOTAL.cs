@@ -25,7 +25,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("S_HALF_TOTAL", (Func<double, double, double, double, double, double, double, double, double>)((U1, I1, U2, I2, U3, I3, REF, ACR) =>
+            Context.Calculator.AddFunction("S_HALF_TOTAL", (U1, I1, U2, I2, U3, I3, REF, ACR) =>
             {
                 RmsCalcResult result;
                 RmsCalcResult result2;
@@ -38,7 +38,7 @@ namespace MelviRix.Math
                 // This is an arithmetic sum, never negative for non-negative S. It differs from
                 // the sqrt(P²+Q²) of the summed totals when phases are unbalanced.
                 return result.S + result2.S + result3.S;
-            }));
+            });
         }
     }
 }

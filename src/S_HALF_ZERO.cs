@@ -24,7 +24,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("S_HALF_ZERO", (Func<double, double, double, double, double, double, double, double, double>)((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+            Context.Calculator.AddFunction("S_HALF_ZERO", (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                 {
                     PowerCalcResult result;
                     //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -42,7 +42,7 @@ namespace MelviRix.Math
                     // inputs.
                     double SS = System.Math.Sqrt(PP * PP + QQ * QQ);
                     return SS;
-                }));
+                });
         }
     }
 }

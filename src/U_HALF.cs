@@ -24,7 +24,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("U_HALF", ((Func<double,double, double, double, double>)((U1, I1, REF, ACR) =>
+            Context.Calculator.AddFunction("U_HALF", (U1, I1, REF, ACR) =>
             {
                 PowerCalcResult result;
                 //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -32,7 +32,7 @@ namespace MelviRix.Math
 
                 // This is the peak magnitude over √2. Example: (311,0) gives about 219.9.
                 return System.Math.Sqrt((result.Uacos * result.Uacos + result.Uasin * result.Uasin) / 2d);
-            })));
+            });
         }
     }
 }

@@ -27,8 +27,7 @@ namespace MelviRix.Math
         {
             
             Context.Calculator.AddFunction("U_HALF_NEG", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                 {
                                                                     PowerCalcResult result;
                                                                     //by 2015年3月19日18:15:28 半周期计算，需要进行相位补偿
@@ -44,7 +43,7 @@ namespace MelviRix.Math
                                                                     // 380.9. A balanced positive set gives 0.
                                                                     return System.Math.Sqrt((UAb * UAb + UAa * UAa) * 3 / 2);
 
-                                                                }));
+                                                                });
         }
     }
 }

@@ -24,7 +24,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("U_HALF_PHASE", (Func<double, double, double, double, double>) ((U1, I1, REF, ACR) =>
+            Context.Calculator.AddFunction("U_HALF_PHASE", (U1, I1, REF, ACR) =>
             {
                 RmsCalcResult result;
 
@@ -33,7 +33,7 @@ namespace MelviRix.Math
 
                 // I1 still goes through the RMS calculation, but only Urms is read.
                 return result.Urms;
-            }));
+            });
         }
     }
 }

@@ -27,8 +27,7 @@ namespace MelviRix.Math
         {
             
             Context.Calculator.AddFunction("U_HALF_POS", 
-                (Func<double, double, double, double, double, double, double, double, double>)
-                                                                ((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                                                                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                                                                 {
                                                                     PowerCalcResult result;
 
@@ -46,7 +45,7 @@ namespace MelviRix.Math
                                                                     // returning sqrt(311²·1.5) ≈ 380.9.
                                                                     return System.Math.Sqrt((UAb * UAb + UAa * UAa) * 3 / 2);
 
-                                                                }));
+                                                                });
         }
     }
 }

@@ -24,7 +24,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("U_HALF_TOTAL", (Func<double, double, double, double, double, double, double, double, double>)((U1, I1, U2, I2, U3, I3, REF, ACR) =>
+            Context.Calculator.AddFunction("U_HALF_TOTAL", (U1, I1, U2, I2, U3, I3, REF, ACR) =>
             {
                 RmsCalcResult result;
                 RmsCalcResult result2;
@@ -37,7 +37,7 @@ namespace MelviRix.Math
 
                 // The mean, as in U_FULL_TOTAL. Example: three phases at 220 V return 220.
                 return (result.Urms + result2.Urms + result3.Urms) / 3;
-            }));
+            });
         }
     }
 }
