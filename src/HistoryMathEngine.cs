@@ -384,7 +384,6 @@ namespace MelviRix.Math
         /// </summary>
         protected void PrepareFullDataProvider(long startNo, long endNo)
         {
-            bool statusExist = measDataProvider.GetChannel(0).DataStatusExist;
             for (int index = 0; index < measDataProvider.TagNum; index++)
             {
                 IChannel ch = measDataProvider.GetChannel(index);
@@ -506,11 +505,10 @@ namespace MelviRix.Math
         /// </summary>
         private static IDataProvider CreateMathDataProvider(IDataProvider dataProvider, long startNo, int maxDataNum)
         {
-            IDataProvider mathDataProvider = dataProvider;
-            DateTime startTime = mathDataProvider.OriginTime.AddSeconds(mathDataProvider.Interval*(startNo - mathDataProvider.OriginNo));
-            List<TagInfo> mathTags = mathDataProvider.Tags;
+            DateTime startTime = dataProvider.OriginTime.AddSeconds(dataProvider.Interval*(startNo - dataProvider.OriginNo));
+            List<TagInfo> mathTags = dataProvider.Tags;
             bool statusExist = dataProvider.GetChannel(0).DataStatusExist;
-            return new MemDataProvider(mathTags, startNo, startTime, mathDataProvider.Interval, maxDataNum, statusExist, false);
+            return new MemDataProvider(mathTags, startNo, startTime, dataProvider.Interval, maxDataNum, statusExist, false);
         }
 
         public static string MakeCacheFilePath(string path)

@@ -35,9 +35,7 @@ namespace MelviRix.Math
                 double U = System.Math.Sqrt((rst.Uacos * rst.Uacos + rst.Uasin * rst.Uasin) / 2);
 
                 // A zero fundamental voltage makes this divide return NaN or infinity.
-                double rr = P / U;
-
-                return rr;
+                return P / U;
             });
         }
     }

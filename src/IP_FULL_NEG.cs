@@ -43,9 +43,7 @@ namespace MelviRix.Math
                 double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
 
                 // A zero negative-sequence voltage makes U zero and the result infinite or NaN.
-                double rr = P / (U * System.Math.Sqrt(3));
-
-                return rr;
+                return P / (U * System.Math.Sqrt(3));
             });
         }
     }

@@ -42,9 +42,7 @@ namespace MelviRix.Math
 
                 // A zero positive-sequence voltage, such as all inputs at zero, makes this divide
                 // return NaN or infinity.
-                double rr = P / (U * System.Math.Sqrt(3));
-
-                return rr;
+                return P / (U * System.Math.Sqrt(3));
             });
         }
     }

@@ -42,9 +42,7 @@ namespace MelviRix.Math
 
                 // A balanced system has a zero-sequence voltage near zero, so this divide can
                 // return infinity or NaN.
-                double rr = P / (U * System.Math.Sqrt(3));
-
-                return rr;
+                return P / (U * System.Math.Sqrt(3));
             });
         }
     }

@@ -29,8 +29,7 @@ namespace MelviRix.Math
 				var inv1zp = (U1zcos * U1zpcos + I1zsin * I1zpsin) * 3 / 2;
 				var U1z = System.Math.Sqrt((I1zsin * I1zsin + U1zcos * U1zcos) * 3 / 2);
 				// The division gives infinity or NaN when the zero-sequence voltage is 0.
-				var inv1cos_z = inv1zp / (U1z * System.Math.Sqrt(3));
-				return inv1cos_z;
+				return inv1zp / (U1z * System.Math.Sqrt(3));
 			}
 			);
 		}

@@ -33,9 +33,7 @@ namespace MelviRix.Math
                 double U = System.Math.Sqrt((rst.Uacos * rst.Uacos + rst.Uasin * rst.Uasin) / 2);
 
                 // A zero fundamental voltage makes this divide return NaN or infinity.
-                double rr = Q / U;
-
-                return rr;
+                return Q / U;
             });
         }
     }

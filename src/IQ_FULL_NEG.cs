@@ -42,9 +42,7 @@ namespace MelviRix.Math
                 double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
 
                 // Returns NaN or infinity when the negative-sequence voltage is zero.
-                double rr = Q / (U * System.Math.Sqrt(3));
-
-                return rr;
+                return Q / (U * System.Math.Sqrt(3));
             });
         }
     }

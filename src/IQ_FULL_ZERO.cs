@@ -42,9 +42,7 @@ namespace MelviRix.Math
 
                 // Balanced inputs leave the zero-sequence voltage near zero and this divide
                 // unbounded.
-                double rr = Q / (U * System.Math.Sqrt(3));
-
-                return rr;
+                return Q / (U * System.Math.Sqrt(3));
             });
         }
     }

@@ -26,8 +26,7 @@ namespace MelviRix.Math
 				// Despite its name, s is the RMS voltage and not apparent power.
 				var s = System.Math.Sqrt((r.Uacos * r.Uacos + r.Uasin * r.Uasin) / 2);
 				// A zero voltage here gives infinity or NaN.
-				var cosIq = q / s;
-				return cosIq;
+				return q / s;
 			});
 		}
 	}

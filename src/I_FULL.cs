@@ -21,8 +21,7 @@ namespace MelviRix.Math
 				PowerCalculator.Instance.Calc3PhaseVector(U1, -1, -1, I1, -1, -1, REF, ACR, true, out r);
 				// Peak components are divided by √2. For example, Iacos=3 and Iasin=4 give √12.5 ≈
 				// 3.54.
-				var amp = System.Math.Sqrt((r.Iacos * r.Iacos + r.Iasin * r.Iasin) / 2);
-				return amp;
+				return System.Math.Sqrt((r.Iacos * r.Iacos + r.Iasin * r.Iasin) / 2);
 			});
 		}
 	}

@@ -29,9 +29,7 @@ namespace MelviRix.Math
                 PowerCalculator.Instance.CalcPhaseRms(U1, I1, REF, ACR, true, out pr1);
 
                 // Harmonics are included in this value.
-                double rr = pr1.Irms;
-
-                return rr;
+                return pr1.Irms;
             });
         }
     }

@@ -39,9 +39,7 @@ namespace MelviRix.Math
                 PowerCalculator.Instance.CalcPhaseRms(U3, I3, REF, ACR, true, out pr3);
 
                 // Example: RMS currents of 10, 11 and 12 give 11.
-                double rr = (pr1.Irms + pr2.Irms + pr3.Irms) / 3;
-
-                return rr;
+                return (pr1.Irms + pr2.Irms + pr3.Irms) / 3;
             });
         }
     }

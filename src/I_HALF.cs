@@ -20,11 +20,8 @@ namespace MelviRix.Math
 				PowerCalcResult r;
 				// Only A-phase current components are read from r.
 				PowerCalculator.Instance.Calc3PhaseVector(U1, -1, -1, I1, -1, -1, REF, ACR, false, out r);
-				var I1pcos = (r.Iacos);
-				var I1psin = (r.Iasin);
 				// Peak components are divided by √2. For example, Iacos=3 and Iasin=4 give ≈3.54.
-				var I1p = System.Math.Sqrt((I1pcos * I1pcos + I1psin * I1psin) / 2);
-				return I1p;
+				return System.Math.Sqrt((r.Iacos * r.Iacos + r.Iasin * r.Iasin) / 2);
 			});
 		}
 	}

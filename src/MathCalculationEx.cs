@@ -197,9 +197,7 @@ namespace MelviRix.Math
 
         private bool CheckFunctionCategory(string category)
         {
-            bool fit = false;
-            fit = category.Length > 0;
-            return fit;
+            return category.Length > 0;
         }
     }
 }

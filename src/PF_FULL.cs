@@ -36,9 +36,7 @@ namespace MelviRix.Math
                 double S = System.Math.Sqrt(P * P + Q * Q);
 
                 // Zero voltage or current gives 0/0, which is NaN.
-                double rr = P / S;
-
-                return rr;
+                return P / S;
             });
         }
     }

@@ -41,9 +41,7 @@ namespace MelviRix.Math
                 // gives NaN.
                 double S = System.Math.Sqrt(P * P + Q * Q);
 
-                double rr = P / S;
-
-                return rr;
+                return P / S;
             });
         }
     }

@@ -29,9 +29,7 @@ namespace MelviRix.Math
                 PowerCalculator.Instance.CalcPhaseRms(U1, I1, REF, ACR, true, out pr1);
 
                 // With zero apparent power, such as zero current, this is 0/0 and returns NaN.
-                double rr = pr1.P / pr1.S;
-
-                return rr;
+                return pr1.P / pr1.S;
             });
         }
     }

@@ -30,8 +30,7 @@ namespace MelviRix.Math
 				var pos_S = System.Math.Sqrt(pos_p * pos_p + pos_q * pos_q);
 				// When pos_S is 0, the result is NaN (0/0) and is not caught. The result lies
 				// between -1 and 1 otherwise.
-				var pos_PF = pos_p / pos_S;
-				return pos_PF;
+				return pos_p / pos_S;
 			});
 		}
 	}

@@ -38,9 +38,7 @@ namespace MelviRix.Math
 
                 // Example: P of 8, 8, 8 and S of 10, 10, 10 give 24/30 = 0.8; all S zero gives
                 // NaN.
-                double rr = (pr1.P + pr2.P + pr3.P) / (pr1.S + pr2.S + pr3.S);
-
-                return rr;
+                return (pr1.P + pr2.P + pr3.P) / (pr1.S + pr2.S + pr3.S);
             });
         }
     }

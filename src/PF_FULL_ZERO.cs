@@ -29,9 +29,7 @@ namespace MelviRix.Math
 				var zero_q = (zero_P * zero_Idsin - zero_Q * zero_Idcos) * 3 / 2;
 				var zero_S = System.Math.Sqrt(zero_p * zero_p + zero_q * zero_q);
 				// With no zero-sequence flow, zero_S is 0 and this division gives NaN.
-				var zero_PF = zero_p / zero_S;
-
-				return zero_PF;
+				return zero_p / zero_S;
 			});
 		}
 	}

@@ -29,9 +29,7 @@ namespace MelviRix.Math
                 PowerCalculator.Instance.CalcPhaseRms(U1, I1, REF, ACR, true, out pr1);
 
                 // A negative value means the power flows in reverse in this convention.
-                double rr = pr1.P;
-
-                return rr;
+                return pr1.P;
             });
         }
     }

@@ -37,9 +37,7 @@ namespace MelviRix.Math
 
                 // Each phase is computed independently, so a phase with no signal only adds its
                 // own P.
-                double rr = pr1.P + pr2.P + pr3.P;
-
-                return rr;
+                return pr1.P + pr2.P + pr3.P;
             });
         }
     }

@@ -41,8 +41,7 @@ namespace MelviRix.Math
                                                                     // The 3/2 scaling matches P_HALF_POS and P_HALF_NEG.
                                                                     // PF_HALF_ZERO repeats this formula and must stay in
                                                                     // step with it.
-                                                                    double PP = (Ua * Ia + Ub * Ib) * 3d / 2;
-                                                                    return PP;
+                                                                    return (Ua * Ia + Ub * Ib) * 3d / 2;
 
                                                                 });
         }

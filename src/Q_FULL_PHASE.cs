@@ -40,9 +40,7 @@ namespace MelviRix.Math
                 {
                     q = -q;
                 }
-                double rr = q;
-
-                return rr;
+                return q;
             });
         }
     }

@@ -70,9 +70,7 @@ namespace MelviRix.Math
                 double q = System.Math.Sqrt(System.Math.Max(0, s * s - p * p));
                 if (q4 < 0)
                     q = -q;
-                double rr = q;
-
-                return rr;
+                return q;
             });
         }
     }

@@ -39,8 +39,7 @@ namespace MelviRix.Math
 
                                                                       // A balanced three-phase set gives 0. The sign
                                                                       // convention matches Q_HALF.
-                                                                      double QQ = (Ua*Ib - Ub*Ia)*3d/2;
-                                                                      return QQ;
+                                                                      return (Ua*Ib - Ub*Ia)*3d/2;
                                                                   });
         }
     }

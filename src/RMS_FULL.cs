@@ -29,8 +29,7 @@ namespace MelviRix.Math
 				PowerCalculator.Instance.Calc3PhaseVector(I1, -1, -1, -1, -1, -1, REF, ACR, true, out r);
 				// Peak components are divided by √2. For example, Uacos=10 and Uasin=0 give √50 ≈
 				// 7.07.
-				var rms = System.Math.Sqrt((r.Uacos * r.Uacos + r.Uasin * r.Uasin) / 2);
-				return rms;
+				return System.Math.Sqrt((r.Uacos * r.Uacos + r.Uasin * r.Uasin) / 2);
 			});
 		}
 	}

@@ -31,9 +31,7 @@ namespace MelviRix.Math
                 double Q = (rst.Uacos * rst.Iasin - rst.Uasin * rst.Iacos) / 2;
                 // Harmonics are excluded, so this can be lower than S_FULL_PHASE for the same
                 // inputs.
-                double rr = System.Math.Sqrt(P * P + Q * Q);
-
-                return rr;
+                return System.Math.Sqrt(P * P + Q * Q);
             });
         }
     }

@@ -30,9 +30,7 @@ namespace MelviRix.Math
 
                 // This includes harmonic content, unlike S_FULL, which uses the fundamental vector
                 // only.
-                double rr = pr1.S;
-
-                return rr;
+                return pr1.S;
             });
         }
     }

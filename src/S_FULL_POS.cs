@@ -29,9 +29,7 @@ namespace MelviRix.Math
 				var pos_q = (pos_P * pos_Idsin - pos_Q * pos_Idcos) * 3 / 2;
 				// The result is the magnitude of p and q, so it is not negative. All-zero
 				// components give 0.
-				var pos_S = System.Math.Sqrt(pos_p * pos_p + pos_q * pos_q);
-
-				return pos_S;
+				return System.Math.Sqrt(pos_p * pos_p + pos_q * pos_q);
 			});
 		}
 	}

@@ -37,9 +37,7 @@ namespace MelviRix.Math
 
                 // Example: 10 + 10 + 10 = 30; this equals the vector apparent power only for
                 // balanced phases.
-                double rr = pr1.S + pr2.S + pr3.S;
-
-                return rr;
+                return pr1.S + pr2.S + pr3.S;
             });
         }
     }

@@ -28,9 +28,7 @@ namespace MelviRix.Math
 				var zero_p = (zero_P * zero_Idcos + zero_Q * zero_Idsin) * 3 / 2;
 				var zero_q = (zero_P * zero_Idsin - zero_Q * zero_Idcos) * 3 / 2;
 				// The result is the magnitude of p and q and is not negative.
-				var zero_S = System.Math.Sqrt(zero_p * zero_p + zero_q * zero_q);
-
-				return zero_S;
+				return System.Math.Sqrt(zero_p * zero_p + zero_q * zero_q);
 			});
 		}
 	}

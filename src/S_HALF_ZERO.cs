@@ -40,8 +40,7 @@ namespace MelviRix.Math
                     double QQ = (Ua * Ib - Ub * Ia) * 3d / 2;
                     // This is the denominator PF_HALF_ZERO divides by. It is 0 for balanced
                     // inputs.
-                    double SS = System.Math.Sqrt(PP * PP + QQ * QQ);
-                    return SS;
+                    return System.Math.Sqrt(PP * PP + QQ * QQ);
                 });
         }
     }

@@ -30,9 +30,7 @@ namespace MelviRix.Math
 
                 // Taken from the RMS result, so harmonics are included, unlike the fundamental
                 // functions.
-                double rr = pr1.Urms;
-
-                return rr;
+                return pr1.Urms;
             });
         }
     }

@@ -37,9 +37,7 @@ namespace MelviRix.Math
 
                 // Example: 220, 221 and 222 give 221; the currents are passed to the helper but
                 // not used here.
-                double rr = (pr1.Urms + pr2.Urms + pr3.Urms) / 3;
-
-                return rr;
+                return (pr1.Urms + pr2.Urms + pr3.Urms) / 3;
             });
         }
     }

@@ -37,8 +37,7 @@ namespace MelviRix.Math
                     // The cos/sin terms are peak amplitudes. Dividing by 2 under the root gives an
                     // RMS value, and the 3 scales it up. Example: three equal in-phase peaks of 1
                     // give sqrt(3/2) ≈ 1.22.
-                    double U = System.Math.Sqrt((Usin * Usin + Ucos * Ucos) * 3 / 2);
-                    return U;
+                    return System.Math.Sqrt((Usin * Usin + Ucos * Ucos) * 3 / 2);
                 }));
         }
     }
