@@ -50,8 +50,8 @@ namespace MelviRix.Math
             double filtedValue = Double.NaN;
             if (!calcDict.ContainsKey(key))
             {
-                ButterworthFilterCalculator bvea = new ButterworthFilterCalculator(sampleRate, key.GetFilterType(), key.GetFreq1(), key.GetFreq2());
-                calcDict.Add(key, bvea);
+                ButterworthFilterCalculator calculator = new ButterworthFilterCalculator(sampleRate, key.GetFilterType(), key.GetFreq1(), key.GetFreq2());
+                calcDict.Add(key, calculator);
             }
             if (calcDict.ContainsKey(key))
                 filtedValue = calcDict[key].Calc(value, dataTime);

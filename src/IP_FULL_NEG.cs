@@ -32,15 +32,15 @@ namespace MelviRix.Math
 
                 // Negative-sequence phasor of phase a, taken as (Ua + a²Ub + aUc)/3 on cos/sin
                 // parts; the extra divide by 2 is folded into the /6.
-                double Uacat = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ubsin - rst.Ucsin)) / 6;
+                double Uacos = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ubsin - rst.Ucsin)) / 6;
                 double Uasin = (2 * rst.Uasin - rst.Ubsin - rst.Ucsin - PowerCalculator.SQRT3 * (rst.Uccos - rst.Ubcos)) / 6;
-                double Iacat = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Ibsin - rst.Icsin)) / 6;
+                double Iacos = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Ibsin - rst.Icsin)) / 6;
                 double Iasin = (2 * rst.Iasin - rst.Ibsin - rst.Icsin - PowerCalculator.SQRT3 * (rst.Iccos - rst.Ibcos)) / 6;
                 
                 // Times 3/2 converts the peak-based product to a three-phase power; the current
                 // then comes from P divided by √3·U.
-                double P = (Uacat * Iacat + Uasin * Iasin) * 3 / 2;
-                double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
+                double P = (Uacos * Iacos + Uasin * Iasin) * 3 / 2;
+                double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // A zero negative-sequence voltage makes U zero and the result infinite or NaN.
                 return P / (U * System.Math.Sqrt(3));

@@ -32,13 +32,13 @@ namespace MelviRix.Math
 
                 // The sin and cos differences are swapped compared with the negative sequence,
                 // giving (Ua + aUb + a²Uc)/3 on the phasor parts.
-                double Uacat = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ucsin - rst.Ubsin)) / 6;
+                double Uacos = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ucsin - rst.Ubsin)) / 6;
                 double Uasin = (2 * rst.Uasin - rst.Ubsin - rst.Ucsin - PowerCalculator.SQRT3 * (rst.Ubcos - rst.Uccos)) / 6;
-                double Iacat = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Icsin - rst.Ibsin)) / 6;
+                double Iacos = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Icsin - rst.Ibsin)) / 6;
                 double Iasin = (2 * rst.Iasin - rst.Ibsin - rst.Icsin - PowerCalculator.SQRT3 * (rst.Ibcos - rst.Iccos)) / 6;
                 
-                double P = (Uacat * Iacat + Uasin * Iasin) * 3 / 2;
-                double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
+                double P = (Uacos * Iacos + Uasin * Iasin) * 3 / 2;
+                double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // A zero positive-sequence voltage, such as all inputs at zero, makes this divide
                 // return NaN or infinity.

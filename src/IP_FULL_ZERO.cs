@@ -32,13 +32,13 @@ namespace MelviRix.Math
 
                 // The zero-sequence phasor is the plain average of the three phase phasors, for
                 // example (1 + 1 + 1)/3 = 1 for equal parts.
-                double Uacat = (rst.Uacos + rst.Ubcos + rst.Uccos) / 3;
+                double Uacos = (rst.Uacos + rst.Ubcos + rst.Uccos) / 3;
                 double Uasin = (rst.Uasin + rst.Ubsin + rst.Ucsin) / 3;
-                double Iacat = (rst.Iacos + rst.Ibcos + rst.Iccos) / 3;
+                double Iacos = (rst.Iacos + rst.Ibcos + rst.Iccos) / 3;
                 double Iasin = (rst.Iasin + rst.Ibsin + rst.Icsin) / 3;
 
-                double P = (Uacat * Iacat + Uasin * Iasin) * 3 / 2;
-                double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
+                double P = (Uacos * Iacos + Uasin * Iasin) * 3 / 2;
+                double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // A balanced system has a zero-sequence voltage near zero, so this divide can
                 // return infinity or NaN.

@@ -19,17 +19,16 @@ namespace MelviRix.Math
 				PowerCalcResult cr;
 				// Half-cycle mode, with all three phases supplied.
 				PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, false, out cr);
-				// Zero-sequence components are plain three-phase averages. Despite the names, the
-				// first two hold voltage and the next two hold current.
+				// Zero-sequence components are plain three-phase averages.
 				var U1zcos = (cr.Uacos + cr.Ubcos + cr.Uccos) / 3;
-				var I1zsin = (cr.Uasin + cr.Ubsin + cr.Ucsin) / 3;
-				var U1zpcos = (cr.Iacos + cr.Ibcos + cr.Iccos) / 3;
-				var I1zpsin = (cr.Iasin + cr.Ibsin + cr.Icsin) / 3;
+				var U1zsin = (cr.Uasin + cr.Ubsin + cr.Ucsin) / 3;
+				var I1zcos = (cr.Iacos + cr.Ibcos + cr.Iccos) / 3;
+				var I1zsin = (cr.Iasin + cr.Ibsin + cr.Icsin) / 3;
 				// The dot product of the voltage and current averages, scaled by 3/2.
-				var inv1zp = (U1zcos * U1zpcos + I1zsin * I1zpsin) * 3 / 2;
-				var U1z = System.Math.Sqrt((I1zsin * I1zsin + U1zcos * U1zcos) * 3 / 2);
+				var invP1z = (U1zcos * I1zcos + U1zsin * I1zsin) * 3 / 2;
+				var U1z = System.Math.Sqrt((U1zsin * U1zsin + U1zcos * U1zcos) * 3 / 2);
 				// The division gives infinity or NaN when the zero-sequence voltage is 0.
-				return inv1zp / (U1z * System.Math.Sqrt(3));
+				return invP1z / (U1z * System.Math.Sqrt(3));
 			}
 			);
 		}

@@ -31,15 +31,15 @@ namespace MelviRix.Math
                 PowerCalcResult rst;
                 PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out rst);
 
-                double Uacat = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ubsin - rst.Ucsin)) / 6;
+                double Uacos = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ubsin - rst.Ucsin)) / 6;
                 double Uasin = (2 * rst.Uasin - rst.Ubsin - rst.Ucsin - PowerCalculator.SQRT3 * (rst.Uccos - rst.Ubcos)) / 6;
-                double Iacat = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Ibsin - rst.Icsin)) / 6;
+                double Iacos = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Ibsin - rst.Icsin)) / 6;
                 double Iasin = (2 * rst.Iasin - rst.Ibsin - rst.Icsin - PowerCalculator.SQRT3 * (rst.Iccos - rst.Ibcos)) / 6;
                 
                 // Cross product of voltage and current parts; a positive value means the current
                 // sin part leads in this convention.
-                double Q = (Uacat * Iasin - Uasin * Iacat) * 3 / 2;
-                double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
+                double Q = (Uacos * Iasin - Uasin * Iacos) * 3 / 2;
+                double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // Returns NaN or infinity when the negative-sequence voltage is zero.
                 return Q / (U * System.Math.Sqrt(3));

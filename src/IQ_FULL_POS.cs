@@ -31,15 +31,15 @@ namespace MelviRix.Math
                 PowerCalcResult rst;
                 PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out rst);
 
-                double Uacat = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ucsin - rst.Ubsin)) / 6;
+                double Uacos = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ucsin - rst.Ubsin)) / 6;
                 double Uasin = (2 * rst.Uasin - rst.Ubsin - rst.Ucsin - PowerCalculator.SQRT3 * (rst.Ubcos - rst.Uccos)) / 6;
-                double Iacat = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Icsin - rst.Ibsin)) / 6;
+                double Iacos = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Icsin - rst.Ibsin)) / 6;
                 double Iasin = (2 * rst.Iasin - rst.Ibsin - rst.Icsin - PowerCalculator.SQRT3 * (rst.Ibcos - rst.Iccos)) / 6;
                 
                 // Reactive term uses the cross product, so its sign follows the current's angle
                 // relative to the voltage.
-                double Q = (Uacat * Iasin - Uasin * Iacat) * 3 / 2;
-                double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
+                double Q = (Uacos * Iasin - Uasin * Iacos) * 3 / 2;
+                double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // Returns NaN or infinity when the positive-sequence voltage is zero.
                 return Q / (U * System.Math.Sqrt(3));

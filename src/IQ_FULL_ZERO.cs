@@ -30,15 +30,15 @@ namespace MelviRix.Math
                 PowerCalcResult rst;
                 PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out rst);
 
-                double Uacat = (rst.Uacos + rst.Ubcos + rst.Uccos) / 3;
+                double Uacos = (rst.Uacos + rst.Ubcos + rst.Uccos) / 3;
                 double Uasin = (rst.Uasin + rst.Ubsin + rst.Ucsin) / 3;
-                double Iacat = (rst.Iacos + rst.Ibcos + rst.Iccos) / 3;
+                double Iacos = (rst.Iacos + rst.Ibcos + rst.Iccos) / 3;
                 double Iasin = (rst.Iasin + rst.Ibsin + rst.Icsin) / 3;
 
                 // Same cross product as the other reactive functions, so the sign convention
                 // matches them.
-                double Q = (Uacat * Iasin - Uasin * Iacat) * 3 / 2;
-                double U = System.Math.Sqrt((Uasin * Uasin + Uacat * Uacat) * 3 / 2);
+                double Q = (Uacos * Iasin - Uasin * Iacos) * 3 / 2;
+                double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // Balanced inputs leave the zero-sequence voltage near zero and this divide
                 // unbounded.

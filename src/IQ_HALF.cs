@@ -23,10 +23,9 @@ namespace MelviRix.Math
 				PowerCalculator.Instance.Calc3PhaseVector(U1, -1, -1, I1, -1, -1, REF, ACR, false, out r);
 				// The reactive cross product of the one phase, scaled by 1/2 as in IQ_FULL.
 				var q = (r.Uacos * r.Iasin - r.Uasin * r.Iacos) / 2;
-				// Despite its name, s is the RMS voltage and not apparent power.
-				var s = System.Math.Sqrt((r.Uacos * r.Uacos + r.Uasin * r.Uasin) / 2);
+				var u = System.Math.Sqrt((r.Uacos * r.Uacos + r.Uasin * r.Uasin) / 2);
 				// A zero voltage here gives infinity or NaN.
-				return q / s;
+				return q / u;
 			});
 		}
 	}

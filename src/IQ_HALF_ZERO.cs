@@ -22,10 +22,10 @@ namespace MelviRix.Math
 				// Zero-sequence components are plain averages with no √3 terms.
 				var zero_cosu = (r.Uacos + r.Ubcos + r.Uccos) / 3;
 				var zero_sinu = (r.Uasin + r.Ubsin + r.Ucsin) / 3;
-				var zero_cosidl = (r.Iacos + r.Ibcos + r.Iccos) / 3;
-				var zero_sinidl = (r.Iasin + r.Ibsin + r.Icsin) / 3;
+				var zero_cosi = (r.Iacos + r.Ibcos + r.Iccos) / 3;
+				var zero_sini = (r.Iasin + r.Ibsin + r.Icsin) / 3;
 				// Reactive cross product of the averages, scaled by 3/2.
-				var zero_Q = (zero_cosu * zero_sinidl - zero_sinu * zero_cosidl) * 3 / 2;
+				var zero_Q = (zero_cosu * zero_sini - zero_sinu * zero_cosi) * 3 / 2;
 				var zero_U = System.Math.Sqrt((zero_sinu * zero_sinu + zero_cosu * zero_cosu) * 3/2);
 				// Balanced phases make zero_U equal to 0, so the result becomes infinity or NaN.
 				return zero_Q / (zero_U * System.Math.Sqrt(3));

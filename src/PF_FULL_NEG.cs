@@ -30,13 +30,13 @@ namespace MelviRix.Math
                 PowerCalcResult rst;
                 PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out rst);
 
-                double Uacat = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ubsin - rst.Ucsin)) / 6;
+                double Uacos = (2 * rst.Uacos - rst.Ubcos - rst.Uccos - PowerCalculator.SQRT3 * (rst.Ubsin - rst.Ucsin)) / 6;
                 double Uasin = (2 * rst.Uasin - rst.Ubsin - rst.Ucsin - PowerCalculator.SQRT3 * (rst.Uccos - rst.Ubcos)) / 6;
-                double Iacat = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Ibsin - rst.Icsin)) / 6;
+                double Iacos = (2 * rst.Iacos - rst.Ibcos - rst.Iccos - PowerCalculator.SQRT3 * (rst.Ibsin - rst.Icsin)) / 6;
                 double Iasin = (2 * rst.Iasin - rst.Ibsin - rst.Icsin - PowerCalculator.SQRT3 * (rst.Iccos - rst.Ibcos)) / 6;
 
-                double P = (Uacat * Iacat + Uasin * Iasin) * 3 / 2;
-                double Q = (Uacat * Iasin - Uasin * Iacat) * 3 / 2;
+                double P = (Uacos * Iacos + Uasin * Iasin) * 3 / 2;
+                double Q = (Uacos * Iasin - Uasin * Iacos) * 3 / 2;
                 // S here is the magnitude of the vector P + jQ, so |rr| ≤ 1; P and Q both zero
                 // gives NaN.
                 double S = System.Math.Sqrt(P * P + Q * Q);

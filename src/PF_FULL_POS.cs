@@ -21,12 +21,12 @@ namespace MelviRix.Math
 				PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out r);
 				// The √3 terms are subtracted as (c−b) for cosine and (b−c) for sine. Swapping
 				// them changes which sequence component is taken.
-				var pos_P = (2 * r.Uacos - r.Ubcos - r.Uccos - PowerCalculator.SQRT3 * (r.Ucsin - r.Ubsin)) / 6;
-				var pos_Q = (2 * r.Uasin - r.Ubsin - r.Ucsin - PowerCalculator.SQRT3 * (r.Ubcos - r.Uccos)) / 6;
-				var pos_Idcos = (2 * r.Iacos - r.Ibcos - r.Iccos - PowerCalculator.SQRT3 * (r.Icsin - r.Ibsin)) / 6;
-				var pos_Idsin = (2 * r.Iasin - r.Ibsin - r.Icsin - PowerCalculator.SQRT3 * (r.Ibcos - r.Iccos)) / 6;
-				var pos_p = (pos_P * pos_Idcos + pos_Q * pos_Idsin) * 3 / 2;
-				var pos_q = (pos_P * pos_Idsin - pos_Q * pos_Idcos) * 3 / 2;
+				var pos_Ucos = (2 * r.Uacos - r.Ubcos - r.Uccos - PowerCalculator.SQRT3 * (r.Ucsin - r.Ubsin)) / 6;
+				var pos_Usin = (2 * r.Uasin - r.Ubsin - r.Ucsin - PowerCalculator.SQRT3 * (r.Ubcos - r.Uccos)) / 6;
+				var pos_Icos = (2 * r.Iacos - r.Ibcos - r.Iccos - PowerCalculator.SQRT3 * (r.Icsin - r.Ibsin)) / 6;
+				var pos_Isin = (2 * r.Iasin - r.Ibsin - r.Icsin - PowerCalculator.SQRT3 * (r.Ibcos - r.Iccos)) / 6;
+				var pos_p = (pos_Ucos * pos_Icos + pos_Usin * pos_Isin) * 3 / 2;
+				var pos_q = (pos_Ucos * pos_Isin - pos_Usin * pos_Icos) * 3 / 2;
 				var pos_S = System.Math.Sqrt(pos_p * pos_p + pos_q * pos_q);
 				// When pos_S is 0, the result is NaN (0/0) and is not caught. The result lies
 				// between -1 and 1 otherwise.

@@ -19,14 +19,14 @@ namespace MelviRix.Math
 			Context.Calculator.AddFunction("PF_FULL_ZERO", (double U1, double U2, double U3, double I1, double I2, double I3, double REF, double ACR) => {
 				PowerCalcResult r;
 				PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out r);
-				var zero_P =  (r.Uacos + r.Ubcos + r.Uccos) / 3;
-				var zero_Q =  (r.Uasin + r.Ubsin + r.Ucsin) / 3;
-				var zero_Idcos =  (r.Iacos + r.Ibcos + r.Iccos) / 3;
-				var zero_Idsin =  (r.Iasin + r.Ibsin + r.Icsin) / 3;
+				var zero_Ucos =  (r.Uacos + r.Ubcos + r.Uccos) / 3;
+				var zero_Usin =  (r.Uasin + r.Ubsin + r.Ucsin) / 3;
+				var zero_Icos =  (r.Iacos + r.Ibcos + r.Iccos) / 3;
+				var zero_Isin =  (r.Iasin + r.Ibsin + r.Icsin) / 3;
 				// The 3/2 factor is kept so the scaling matches the positive- and
 				// negative-sequence functions.
-				var zero_p = (zero_P * zero_Idcos + zero_Q * zero_Idsin) * 3 / 2;
-				var zero_q = (zero_P * zero_Idsin - zero_Q * zero_Idcos) * 3 / 2;
+				var zero_p = (zero_Ucos * zero_Icos + zero_Usin * zero_Isin) * 3 / 2;
+				var zero_q = (zero_Ucos * zero_Isin - zero_Usin * zero_Icos) * 3 / 2;
 				var zero_S = System.Math.Sqrt(zero_p * zero_p + zero_q * zero_q);
 				// With no zero-sequence flow, zero_S is 0 and this division gives NaN.
 				return zero_p / zero_S;

@@ -20,12 +20,12 @@ namespace MelviRix.Math
 				// Half-cycle mode, A phase only.
 				PowerCalculator.Instance.Calc3PhaseVector(U1, -1, -1, I1, -1, -1, REF, ACR, false, out r);
 				// The common 3/2 factor cancels in the ratio, so it does not change the result.
-				var pos_P = (r.Uacos * r.Iacos + r.Uasin * r.Iasin) * 3 / 2;
-				var pos_Q = (r.Uacos * r.Iasin - r.Uasin * r.Iacos) * 3 / 2;
+				var P = (r.Uacos * r.Iacos + r.Uasin * r.Iasin) * 3 / 2;
+				var Q = (r.Uacos * r.Iasin - r.Uasin * r.Iacos) * 3 / 2;
 				// S is the magnitude of P and Q, so the ratio stays between -1 and 1.
-				var pos_S = System.Math.Sqrt(pos_P * pos_P + pos_Q * pos_Q);
+				var S = System.Math.Sqrt(P * P + Q * Q);
 				// With zero voltage or current, S is 0 and the result is NaN.
-				return pos_P / pos_S;
+				return P / S;
 			});
 		}
 	}

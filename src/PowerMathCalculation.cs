@@ -84,7 +84,7 @@ namespace MelviRix.Math
                     if (tagConfig.expressionValid && tagConfig.expression.Length > 0)
                     {
                         double value = double.NaN;
-                        ushort decardStatus = 0;
+                        ushort status = 0;
                         // This records which tag is being evaluated while the calculator runs.
                         this.currentMathTagIndex = mathTagIndex;
                         try
@@ -95,18 +95,18 @@ namespace MelviRix.Math
                             {
                                 // A NaN result, like a failed evaluation, is returned with status
                                 // 512. A finite result gets status 0.
-                                decardStatus = 512;
+                                status = 512;
                             }
                             else
                             {
-                                decardStatus = 0;
+                                status = 0;
                             }
                         }
                         catch (Exception)
                         {
-                            decardStatus = 512;
+                            status = 512;
                         }
-                        result = new Tuple<double, ushort>(value, decardStatus);
+                        result = new Tuple<double, ushort>(value, status);
                     }
                     else
                     {

@@ -30,7 +30,7 @@ namespace MelviRix.Math
         protected int sampleRate = 1000;   //采样率
         protected double range;
         protected double compensate;
-        protected int avgHarlfPonitsCnt;  //半个周波的数据点
+        protected int avgHalfPointsCnt;  //半个周波的数据点
 
         protected double tmpDiff;
         protected bool isFirstPeriod = true;
@@ -65,15 +65,15 @@ namespace MelviRix.Math
             }
 
             double[] dataArray = dataList.ToArray();
-            double[] calcDataArray1 = new double[dataArray.Length];
-            calc.Filter_Exec(sampleRate, BandType.低通, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray1);
+            double[] calcDataArray = new double[dataArray.Length];
+            calc.Filter_Exec(sampleRate, BandType.低通, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray);
 
-            calcDataList.AddRange(calcDataArray1);
+            calcDataList.AddRange(calcDataArray);
             // filteredList is the carried-over tail plus the new filtered block, so crossings that
             // span the block boundary can still be found.
             List<double> filteredList = calcDataList.ToList();
 
-            double rangeOfChange = GetAbsMax(calcDataArray1.ToList());
+            double rangeOfChange = GetAbsMax(calcDataArray.ToList());
             // A block whose peak is more than 10% below range is treated as a flattened, non-sine
             // waveform. Crossings are then extrapolated at the average half-period instead of
             // detected, and this requires at least two known crossings.
@@ -81,20 +81,20 @@ namespace MelviRix.Math
             {
                 #region 基本模拟的方波
 
-                if (avgHarlfPonitsCnt == 0)
+                if (avgHalfPointsCnt == 0)
                 {
-                    avgHarlfPonitsCnt = GetAvgDiff(zeroIndexList, ref compensate);
+                    avgHalfPointsCnt = GetAvgDiff(zeroIndexList, ref compensate);
                 }
 
                 long t = zeroIndexList[zeroIndexList.Count - 1];
-                while (t + avgHarlfPonitsCnt < calcFirstDataNo + filteredList.Count)
+                while (t + avgHalfPointsCnt < calcFirstDataNo + filteredList.Count)
                 {
-                    zeroIndexList.Add(t + avgHarlfPonitsCnt);
+                    zeroIndexList.Add(t + avgHalfPointsCnt);
 
                     t = zeroIndexList[zeroIndexList.Count - 1];
                     // The spacing is re-averaged after each added point; compensate carries the
                     // fractional part so the truncated steps do not drift.
-                    avgHarlfPonitsCnt = GetAvgDiff(zeroIndexList, ref compensate);
+                    avgHalfPointsCnt = GetAvgDiff(zeroIndexList, ref compensate);
                 }
 
                 calcFirstDataNo += calcDataList.Count - overlapLen;
@@ -119,15 +119,15 @@ namespace MelviRix.Math
                     range = GetAbsMax(filteredList);
                 }
 
-                List<long> zeroIndexList1 = calc.CalcCyclePoints(range, filteredList.ToArray(), sampleRate, isDcOff, ref freq);
+                List<long> newZeroIndexList = calc.CalcCyclePoints(range, filteredList.ToArray(), sampleRate, isDcOff, ref freq);
 
                 // If a block has no crossings, it stays in calcDataList and the base number stays
                 // the same, so the next block is searched together with it.
-                if (zeroIndexList1.Count > 0)
+                if (newZeroIndexList.Count > 0)
                 {
-                    for (int j = 0; j < zeroIndexList1.Count; j++)
+                    for (int j = 0; j < newZeroIndexList.Count; j++)
                     {
-                        int i = (int)zeroIndexList1[j] - overlapLen;
+                        int i = (int)newZeroIndexList[j] - overlapLen;
 
                         if (i >= 0) //每次计算过零点时会从前保留5个数据点
                         {
@@ -154,8 +154,8 @@ namespace MelviRix.Math
         public void PrepareFliter(List<double> dataList)
         {
             double[] dataArray = dataList.ToArray();
-            double[] calcDataArray1 = new double[dataArray.Length];
-            calc.Filter_Exec(sampleRate, BandType.低通, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray1);
+            double[] calcDataArray = new double[dataArray.Length];
+            calc.Filter_Exec(sampleRate, BandType.低通, cutOffFreq, 0, filterInfo, dataArray, ref calcDataArray);
         }
 
         /// <summary>

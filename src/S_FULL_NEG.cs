@@ -22,14 +22,14 @@ namespace MelviRix.Math
 				// Each phase is combined with weights 2, -1, -1 plus a √3 cross term, then divided
 				// by 6. The sign and order of that cross term select which sequence component is
 				// taken.
-				var neg_P = (2 * r.Uacos - r.Ubcos - r.Uccos - PowerCalculator.SQRT3 * (r.Ubsin - r.Ucsin)) / 6;
-				var neg_Q = (2 * r.Uasin - r.Ubsin - r.Ucsin - PowerCalculator.SQRT3 * (r.Uccos - r.Ubcos)) / 6;
-				var neg_Idcos = (2 * r.Iacos - r.Ibcos - r.Iccos - PowerCalculator.SQRT3 * (r.Ibsin - r.Icsin)) / 6;
-				var neg_Idsin = (2 * r.Iasin - r.Ibsin - r.Icsin - PowerCalculator.SQRT3 * (r.Iccos - r.Ibcos)) / 6;
+				var neg_Ucos = (2 * r.Uacos - r.Ubcos - r.Uccos - PowerCalculator.SQRT3 * (r.Ubsin - r.Ucsin)) / 6;
+				var neg_Usin = (2 * r.Uasin - r.Ubsin - r.Ucsin - PowerCalculator.SQRT3 * (r.Uccos - r.Ubcos)) / 6;
+				var neg_Icos = (2 * r.Iacos - r.Ibcos - r.Iccos - PowerCalculator.SQRT3 * (r.Ibsin - r.Icsin)) / 6;
+				var neg_Isin = (2 * r.Iasin - r.Ibsin - r.Icsin - PowerCalculator.SQRT3 * (r.Iccos - r.Ibcos)) / 6;
 				// The 3/2 factor turns the component products into a power summed over three
 				// phases.
-				var neg_p = (neg_P * neg_Idcos + neg_Q * neg_Idsin) * 3 / 2;
-				var neg_q = (neg_P * neg_Idsin - neg_Q * neg_Idcos) * 3 / 2;
+				var neg_p = (neg_Ucos * neg_Icos + neg_Usin * neg_Isin) * 3 / 2;
+				var neg_q = (neg_Ucos * neg_Isin - neg_Usin * neg_Icos) * 3 / 2;
 				// Apparent power is the magnitude of p and q, so it is never negative.
 				return System.Math.Sqrt(neg_p * neg_p + neg_q * neg_q);
 			});

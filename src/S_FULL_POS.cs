@@ -21,12 +21,12 @@ namespace MelviRix.Math
 				PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out r);
 				// The current components use the same weights as the voltage components, so p and
 				// q refer to one shared sequence.
-				var pos_P = (2 * r.Uacos - r.Ubcos - r.Uccos - PowerCalculator.SQRT3 * (r.Ucsin - r.Ubsin)) / 6;
-				var pos_Q = (2 * r.Uasin - r.Ubsin - r.Ucsin - PowerCalculator.SQRT3 * (r.Ubcos - r.Uccos)) / 6;
-				var pos_Idcos = (2 * r.Iacos - r.Ibcos - r.Iccos - PowerCalculator.SQRT3 * (r.Icsin - r.Ibsin)) / 6;
-				var pos_Idsin = (2 * r.Iasin - r.Ibsin - r.Icsin - PowerCalculator.SQRT3 * (r.Ibcos - r.Iccos)) / 6;
-				var pos_p = (pos_P * pos_Idcos + pos_Q * pos_Idsin) * 3 / 2;
-				var pos_q = (pos_P * pos_Idsin - pos_Q * pos_Idcos) * 3 / 2;
+				var pos_Ucos = (2 * r.Uacos - r.Ubcos - r.Uccos - PowerCalculator.SQRT3 * (r.Ucsin - r.Ubsin)) / 6;
+				var pos_Usin = (2 * r.Uasin - r.Ubsin - r.Ucsin - PowerCalculator.SQRT3 * (r.Ubcos - r.Uccos)) / 6;
+				var pos_Icos = (2 * r.Iacos - r.Ibcos - r.Iccos - PowerCalculator.SQRT3 * (r.Icsin - r.Ibsin)) / 6;
+				var pos_Isin = (2 * r.Iasin - r.Ibsin - r.Icsin - PowerCalculator.SQRT3 * (r.Ibcos - r.Iccos)) / 6;
+				var pos_p = (pos_Ucos * pos_Icos + pos_Usin * pos_Isin) * 3 / 2;
+				var pos_q = (pos_Ucos * pos_Isin - pos_Usin * pos_Icos) * 3 / 2;
 				// The result is the magnitude of p and q, so it is not negative. All-zero
 				// components give 0.
 				return System.Math.Sqrt(pos_p * pos_p + pos_q * pos_q);

@@ -21,12 +21,12 @@ namespace MelviRix.Math
 				PowerCalculator.Instance.Calc3PhaseVector(U1, U2, U3, I1, I2, I3, REF, ACR, true, out r);
 				// This divides by 3 to average the phases. Balanced phases that sum to zero give 0
 				// here.
-				var zero_P =  (r.Uacos + r.Ubcos + r.Uccos) / 3;
-				var zero_Q =  (r.Uasin + r.Ubsin + r.Ucsin) / 3;
-				var zero_Idcos =  (r.Iacos + r.Ibcos + r.Iccos) / 3;
-				var zero_Idsin =  (r.Iasin + r.Ibsin + r.Icsin) / 3;
-				var zero_p = (zero_P * zero_Idcos + zero_Q * zero_Idsin) * 3 / 2;
-				var zero_q = (zero_P * zero_Idsin - zero_Q * zero_Idcos) * 3 / 2;
+				var zero_Ucos =  (r.Uacos + r.Ubcos + r.Uccos) / 3;
+				var zero_Usin =  (r.Uasin + r.Ubsin + r.Ucsin) / 3;
+				var zero_Icos =  (r.Iacos + r.Ibcos + r.Iccos) / 3;
+				var zero_Isin =  (r.Iasin + r.Ibsin + r.Icsin) / 3;
+				var zero_p = (zero_Ucos * zero_Icos + zero_Usin * zero_Isin) * 3 / 2;
+				var zero_q = (zero_Ucos * zero_Isin - zero_Usin * zero_Icos) * 3 / 2;
 				// The result is the magnitude of p and q and is not negative.
 				return System.Math.Sqrt(zero_p * zero_p + zero_q * zero_q);
 			});
