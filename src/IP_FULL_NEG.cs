@@ -43,7 +43,7 @@ namespace MelviRix.Math
                 double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // A zero negative-sequence voltage makes U zero and the result infinite or NaN.
-                return P / (U * System.Math.Sqrt(3));
+                return P / (U * PowerCalculator.SQRT3);
             });
         }
     }

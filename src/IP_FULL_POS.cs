@@ -42,7 +42,7 @@ namespace MelviRix.Math
 
                 // A zero positive-sequence voltage, such as all inputs at zero, makes this divide
                 // return NaN or infinity.
-                return P / (U * System.Math.Sqrt(3));
+                return P / (U * PowerCalculator.SQRT3);
             });
         }
     }

@@ -42,7 +42,7 @@ namespace MelviRix.Math
 
                 // A balanced system has a zero-sequence voltage near zero, so this divide can
                 // return infinity or NaN.
-                return P / (U * System.Math.Sqrt(3));
+                return P / (U * PowerCalculator.SQRT3);
             });
         }
     }

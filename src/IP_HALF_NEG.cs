@@ -32,7 +32,7 @@ namespace MelviRix.Math
 				var U1n = System.Math.Sqrt((U1nsin * U1nsin + U1ncos * U1ncos) * 3 / 2);
 				// Dividing by U1n·√3 gives the current. Zero sequence voltage yields infinity or
 				// NaN.
-				return invP1n / (U1n * System.Math.Sqrt(3));
+				return invP1n / (U1n * PowerCalculator.SQRT3);
 			});
 		}
 	}

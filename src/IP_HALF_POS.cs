@@ -30,7 +30,7 @@ namespace MelviRix.Math
 				// Sequence voltage magnitude with 3/2 scaling.
 				var U1p = System.Math.Sqrt((U1psin * U1psin + U1pcos * U1pcos) * 3 / 2);
 				// Current is power over (U1p·√3). A zero U1p gives infinity or NaN.
-				return invP1p / (U1p * System.Math.Sqrt(3));
+				return invP1p / (U1p * PowerCalculator.SQRT3);
 			});
 		}
 	}

@@ -28,7 +28,7 @@ namespace MelviRix.Math
 				var invP1z = (U1zcos * I1zcos + U1zsin * I1zsin) * 3 / 2;
 				var U1z = System.Math.Sqrt((U1zsin * U1zsin + U1zcos * U1zcos) * 3 / 2);
 				// The division gives infinity or NaN when the zero-sequence voltage is 0.
-				return invP1z / (U1z * System.Math.Sqrt(3));
+				return invP1z / (U1z * PowerCalculator.SQRT3);
 			}
 			);
 		}

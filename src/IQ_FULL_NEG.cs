@@ -42,7 +42,7 @@ namespace MelviRix.Math
                 double U = System.Math.Sqrt((Uasin * Uasin + Uacos * Uacos) * 3 / 2);
 
                 // Returns NaN or infinity when the negative-sequence voltage is zero.
-                return Q / (U * System.Math.Sqrt(3));
+                return Q / (U * PowerCalculator.SQRT3);
             });
         }
     }

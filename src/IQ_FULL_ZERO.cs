@@ -42,7 +42,7 @@ namespace MelviRix.Math
 
                 // Balanced inputs leave the zero-sequence voltage near zero and this divide
                 // unbounded.
-                return Q / (U * System.Math.Sqrt(3));
+                return Q / (U * PowerCalculator.SQRT3);
             });
         }
     }

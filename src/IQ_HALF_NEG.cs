@@ -35,7 +35,7 @@ namespace MelviRix.Math
 				// Sequence voltage magnitude with 3/2 scaling.
 				var neg_U = System.Math.Sqrt((U_neg_sin * U_neg_sin + U_neg_cos * U_neg_cos) * 3 / 2);
 				// Dividing by neg_U·√3 gives current. Zero neg_U yields infinity or NaN.
-				return Q_neg / (neg_U * System.Math.Sqrt(3));
+				return Q_neg / (neg_U * PowerCalculator.SQRT3);
 			});
 		}
 	}

@@ -34,7 +34,7 @@ namespace MelviRix.Math
 				// Sequence voltage magnitude with 3/2 scaling.
 				var pos_U = System.Math.Sqrt((U_pos_sin * U_pos_sin + U_pos_cos * U_pos_cos) * 3 / 2);
 				// A zero pos_U gives infinity or NaN.
-				return Q_pos / (pos_U * System.Math.Sqrt(3));
+				return Q_pos / (pos_U * PowerCalculator.SQRT3);
 			});
 		}
 	}

@@ -28,7 +28,7 @@ namespace MelviRix.Math
 				var zero_Q = (zero_cosu * zero_sini - zero_sinu * zero_cosi) * 3 / 2;
 				var zero_U = System.Math.Sqrt((zero_sinu * zero_sinu + zero_cosu * zero_cosu) * 3/2);
 				// Balanced phases make zero_U equal to 0, so the result becomes infinity or NaN.
-				return zero_Q / (zero_U * System.Math.Sqrt(3));
+				return zero_Q / (zero_U * PowerCalculator.SQRT3);
 			}
 			);
 		}

@@ -101,7 +101,7 @@ namespace MelviRix.Math
             }
             // The filter is primed with 0.04 s of data, then fed in 0.01 s blocks. At 10 kHz that
             // is 400 samples followed by blocks of 100.
-            int historyDataNum = (int)System.Math.Round(0.04 / Interval);
+            int historyDataNum = (int)System.Math.Round(PowerRefChannel.calcFilterDataTimeLength / Interval);
             long kernelDataNum = (long)System.Math.Round(SampleRate * 0.01);
             // At a sample rate under 50 Hz a block would round to zero samples, so no period data
             // is prepared.

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using MelviRix.Data.Core;
+
 namespace MelviRix.Math
 {
     /// <summary>
@@ -94,8 +96,8 @@ namespace MelviRix.Math
                             if (double.IsNaN(value))
                             {
                                 // A NaN result, like a failed evaluation, is returned with status
-                                // 512. A finite result gets status 0.
-                                status = 512;
+                                // _NULL. A finite result gets status 0.
+                                status = (ushort)DataStatus._NULL;
                             }
                             else
                             {
@@ -104,7 +106,7 @@ namespace MelviRix.Math
                         }
                         catch (Exception)
                         {
-                            status = 512;
+                            status = (ushort)DataStatus._NULL;
                         }
                         result = new Tuple<double, ushort>(value, status);
                     }
