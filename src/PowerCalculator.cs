@@ -462,7 +462,7 @@ namespace MelviRix.Math
         /// power function reads is computed, so the math channels keep their numbering and the
         /// earlier channels they read. The engine runs over the whole range synchronously.
         /// </summary>
-        protected IDataProvider ExecRawDataProviderMath(System.Collections.Generic.List<TagConfig> tagList, IDataProvider provider, long startNo, long endNo, List<string> variableNames, List<double> variableValues)
+        protected IDataProvider ExecRawDataProviderMath(List<TagConfig> tagList, IDataProvider provider, long startNo, long endNo, List<string> variableNames, List<double> variableValues)
         {
             MathConfig mathConfig = new MathConfig();
             int tagNum = this.rawDataProvider.TagNum;

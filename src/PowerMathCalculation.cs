@@ -22,7 +22,7 @@ namespace MelviRix.Math
         /// PrepareSetup has to run before base.Setup. It rewrites the power-function expressions in
         /// tagList, so the base class then receives channel indexes instead of names.
         /// </summary>
-        public override void Setup(System.Collections.Generic.List<TagConfig> tagList, IDataAccess dataAccess, TLOGCalculation tlogCalc, AlarmCalculator alarmCalc, int mathTagIndexOffset)
+        public override void Setup(List<TagConfig> tagList, IDataAccess dataAccess, TLOGCalculation tlogCalc, AlarmCalculator alarmCalc, int mathTagIndexOffset)
         {
             this.mathTagIndexOffset = mathTagIndexOffset;
             PrepareSetup(tagList, dataAccess);
@@ -32,7 +32,7 @@ namespace MelviRix.Math
         /// <summary>
         /// 需要在包含辅助库的BLOCK启动运算前执行
         /// </summary>
-        public void AttachRawDataProvider(MelviRix.Data.Core.IDataProvider rawDataProvider)
+        public void AttachRawDataProvider(IDataProvider rawDataProvider)
         {
             // refChannelList and powerChannelList are filled by PrepareSetup, so Setup must be
             // called before this.
@@ -139,7 +139,7 @@ namespace MelviRix.Math
         /// function across all tags. Those lists decide which channels the calculator filters and
         /// caches.
         /// </summary>
-        protected void PrepareSetup(System.Collections.Generic.List<TagConfig> tagList, IDataAccess access)
+        protected void PrepareSetup(List<TagConfig> tagList, IDataAccess access)
         {
             refChannelList = new List<int>();
             powerChannelList = new List<int>();
