@@ -28,10 +28,10 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("POST_FULL",
-                new Func<double, double, double, double>((U, T1, T2) =>
+                (U, T1, T2) =>
                 {
                     return double.NaN;
-                }));
+                });
         }
     }
 }

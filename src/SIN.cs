@@ -18,12 +18,11 @@ namespace MelviRix.Math
         {
             // Registered under Name, so renaming the class's Name changes the identifier used in
             // formulas; x is in radians.
-            Context.Calculator.AddFunction(Name, new Func<double, double>(
+            Context.Calculator.AddFunction(Name,
                 (double x) =>
                 {
                     return System.Math.Sin(x);
-                }
-            ));
+                });
         }
         #endregion
     }

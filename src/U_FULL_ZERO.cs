@@ -18,7 +18,7 @@ namespace MelviRix.Math
 
         public override void RegisteFunction()
         {
-            Context.Calculator.AddFunction("U_FULL_ZERO", new Func<double, double, double, double, double, double, double, double, double>(
+            Context.Calculator.AddFunction("U_FULL_ZERO",
                 (double U1, double U2, double U3, double I1, double I2, double I3, double REF, double ACR) =>
                 {
                     PowerCalcResult result;
@@ -31,8 +31,7 @@ namespace MelviRix.Math
                     // Its magnitude is scaled by sqrt(1.5): if each phase has cos 1 and sin 0, the
                     // result is sqrt(1.5), about 1.225.
                     return System.Math.Sqrt((sin * sin + cos * cos) * 3 / 2);
-                }
-            ));
+                });
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace MelviRix.Math
         public override void RegisteFunction()
         {
             Context.Calculator.AddFunction("U_HALF_ZERO",
-                new Func<double, double, double, double, double, double, double, double, double>((U1, U2, U3, I1, I2, I3, REF, ACR) =>
+                (U1, U2, U3, I1, I2, I3, REF, ACR) =>
                 {
                     PowerCalcResult result;
                     // Passing false selects a half-period window. If the REF channel cannot give a
@@ -38,7 +38,7 @@ namespace MelviRix.Math
                     // RMS value, and the 3 scales it up. Example: three equal in-phase peaks of 1
                     // give sqrt(3/2) ≈ 1.22.
                     return System.Math.Sqrt((Usin * Usin + Ucos * Ucos) * 3 / 2);
-                }));
+                });
         }
     }
 }
