@@ -283,15 +283,15 @@ namespace MelviRix.Math
         }
 
         /// <summary>
-        /// 1/average frequency times the sample rate gives one full cycle. Despite its name,
-        /// halfPeriodDataNum is a full period, and post_half uses half of it. For example, 50 Hz at
-        /// 10000 Hz gives 200 samples, and 100 for post_half.
+        /// 1/average frequency times the sample rate gives one full cycle, periodDataNum, and
+        /// post_half uses half of it. For example, 50 Hz at 10000 Hz gives 200 samples, and 100 for
+        /// post_half.
         /// </summary>
         protected void CalcPOSTFuncs(long t1, long t2, long t3, long t4)
         {
-            int halfPeriodDataNum = (int)((1.0 / PowerCalculator.Instance.GetRefAverageFreq()) * PowerCalculator.Instance.SampleRate);
+            int periodDataNum = (int)((1.0 / PowerCalculator.Instance.GetRefAverageFreq()) * PowerCalculator.Instance.SampleRate);
             // Does nothing when the frequency or sample rate yields at most one sample per cycle.
-            if (halfPeriodDataNum > 1)
+            if (periodDataNum > 1)
             {
                 List<Tuple<int, int, int>> tagTuples = new List<Tuple<int, int, int>>();
                 foreach (int postFullTagIdx in FindTag("post_full"))
@@ -302,7 +302,7 @@ namespace MelviRix.Math
                     int refTagIdx;
                     if (ParsePostExpression(dataAccess, config.expression, "post_full", out refTagIdx))
                     {
-                        tagTuples.Add(new Tuple<int, int, int>(refTagIdx, postFullTagIdx, halfPeriodDataNum));
+                        tagTuples.Add(new Tuple<int, int, int>(refTagIdx, postFullTagIdx, periodDataNum));
                     }
                 }
 
@@ -312,7 +312,7 @@ namespace MelviRix.Math
                     int refTagIdx;
                     if (ParsePostExpression(dataAccess, config.expression, "post_half", out refTagIdx))
                     {
-                        tagTuples.Add(new Tuple<int, int, int>(refTagIdx, postHalfTagIdx, halfPeriodDataNum / 2));
+                        tagTuples.Add(new Tuple<int, int, int>(refTagIdx, postHalfTagIdx, periodDataNum / 2));
                     }
                 }
 
